@@ -1,0 +1,687 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using System.IO;
+
+namespace DarkHeartDungeon
+{
+    public class Wraith : Enemy
+    {
+        private int[] lightValues;
+        private int lightIndex;
+        private int[] alpha;
+
+        public Wraith(Point start)
+            : base(start)
+        {
+            lightValues = new int[36];
+            lightIndex = 0;
+            alpha = new int[3];
+        }
+
+        public override void NameMe()
+        {
+            String[] list = new String[0];
+
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Wraiths/ProfileList.txt")))
+            {
+                list = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            }
+
+            int num = Entity.random.Next(list.Length);
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Wraiths/" + list[num] + ".txt")))
+            {
+                name = sr.ReadLine();
+                description = sr.ReadLine();
+                if (!sr.EndOfStream)
+                {
+                    description += "\n" + sr.ReadLine();
+                }
+            }
+        }
+
+        public override int MaximumHealth { get { return 1; } }
+
+        public override bool Retaliates { get { return true; } }
+
+        /// <summary>
+        /// Integer mean of the 36 most recent light samples, which damps flicker so the fade
+        /// thresholds below do not jitter from frame to frame.
+        /// </summary>
+        private int LightValue
+        {
+            get
+            {
+                int sum = lightValues[0];
+                for (int k = 1; k < 36; k++)
+                {
+                    sum += lightValues[k];
+                }
+                return sum / 36;
+            }
+        }
+
+        public override void Attacked()
+        {
+            AudioManager.WraithDeath();
+            base.Attacked();
+        }
+
+        public override void LoadContent(ContentManager Content)
+        {
+            SpriteTexture = Content.Load<Texture2D>("Entities/WraithEyes");
+            frame = new RenderTarget2D(Entity.graphicsDevice, 30, 30);
+        }
+
+        public override void ProcessDecision(Player player, List<Enemy> enemies, int[,] tiles)
+        {
+            Skip();
+        }
+
+        public override void ConstantUpdate(Player player, List<Enemy> enemies, int[,] tiles, int[,] light, Point mousePosition)
+        {
+            // Samples the light at the centre cell of this tile's block: each tile spans
+            // 2*RayCastLevel+1 light cells per axis, so with RayCastLevel 2 tile (3,1) reads cell
+            // (17,7). OldPosition is used, so the sample stays on the tile the wraith last settled
+            // on.
+            lightValues[lightIndex] = light[OldPosition.X * (2 * SettingsData.RayCastLevel + 1) + SettingsData.RayCastLevel, OldPosition.Y * (2 * SettingsData.RayCastLevel + 1) + SettingsData.RayCastLevel];
+            // Ring buffer over the last 36 frames; LightValue averages the whole buffer, so for
+            // the first 36 frames the unfilled zero slots pull the average down.
+            lightIndex = (lightIndex + 1) % 36;
+            Rectangle tooltipRect = new Rectangle((int)(Position.X) * 2, (int)(Position.Y) * 2, 60, 60);
+            if (tooltipRect.Contains(mousePosition))
+            {
+                // The name outline only grows in dim but nonzero light; at zero the wraith is
+                // unseen, and at 133 or more it has faded out.
+                if (LightValue < 133 && LightValue > 0)
+                {
+                    // Steps of 0.12 starting at 0 stop at 0.96, just below 1, because the guard
+                    // fails once outline reaches 0.96 (0.84 + 0.12).
+                    if (outline < 0.873f)
+                    {
+                        outline += 0.12f;
+                    }
+                }
+                else
+                {
+                    if (outline > 0.0f)
+                    {
+                        outline -= 0.04f;
+                    }
+                }
+            }
+            else
+            {
+                if (outline > 0.0f)
+                {
+                    outline -= 0.11f;
+                }
+            }
+            // The decrements can overshoot below zero, so outline is clamped here before the
+            // tooltip threshold check.
+            if (outline < 0.0f)
+            {
+                outline = 0.0f;
+            }
+            if (outline > 0.5f)
+            {
+                Tooltip.Render(new Point((int)(Position.X * 2f + 30.0f), (int)(Position.Y * 2f + 30.0f)), name + "\n" + Health + " HP\n" + description);
+            }
+            // The three alpha layers form a stepped fade: below 67 every layer fades in; each
+            // higher band (100, 133) fades out one more layer, starting with layer 0. Steps of 17
+            // divide 255 exactly (15 steps), so values land on 0 and 255 without overshooting.
+            if (Alive)
+            {
+                if (LightValue < 67)
+                {
+                    if (alpha[0] < 255) alpha[0] += 17;
+                    if (alpha[1] < 255) alpha[1] += 17;
+                    if (alpha[2] < 255) alpha[2] += 17;
+                }
+                else if (LightValue < 100)
+                {
+                    if (alpha[0] > 0) alpha[0] -= 17;
+                    if (alpha[1] < 255) alpha[1] += 17;
+                    if (alpha[2] < 255) alpha[2] += 17;
+                }
+                else if (LightValue < 133)
+                {
+                    if (alpha[0] > 0) alpha[0] -= 17;
+                    if (alpha[1] > 0) alpha[1] -= 17;
+                    if (alpha[2] < 255) alpha[2] += 17;
+                }
+                else
+                {
+                    if (alpha[0] > 0) alpha[0] -= 17;
+                    if (alpha[1] > 0) alpha[1] -= 17;
+                    if (alpha[2] > 0) alpha[2] -= 17;
+                }
+            }
+            else
+            {
+                // Once dead, the layers fill back to opaque one at a time, layer 2 first, in steps
+                // of 51 (5 steps to 255).
+                if (alpha[2] < 255) alpha[2] += 51;
+                else if (alpha[1] < 255) alpha[1] += 51;
+                else if (alpha[0] < 255) alpha[0] += 51;
+            }
+        }
+
+        public override bool Update(Player player, List<Enemy> enemies, int[,] tiles)
+        {
+            bool toReturn = false;
+            toReturn = base.Update(player, enemies, tiles);
+            return toReturn;
+        }
+
+        public override void DrawFrame(SpriteBatch spriteBatch)
+        {
+            DrawFrameBegin(spriteBatch);
+            // Layer 2-k is drawn from source x = 60-30k, so layer 2 takes the left 30 px of the
+            // sheet and layer 0 the right; the outline shader is switched off after every draw so
+            // it does not leak onto the next layer.
+            for (int k = 0; k < 3; k++)
+            {
+                if (outline > 0.1f && alpha[2 - k] > 0)
+                {
+                    Entity.outlineEffect.Parameters["outlineAmount"].SetValue(outline);
+                    Entity.outlineEffect.Parameters["width"].SetValue(SpriteTexture.Width);
+                    Entity.outlineEffect.Parameters["height"].SetValue(SpriteTexture.Height);
+                    Entity.outlineEffect.Techniques[0].Passes[0].Apply();
+                }
+                spriteBatch.Draw(SpriteTexture, Vector2.Zero, new Rectangle(60 - 30 * k, 0, 30, 30), new Color(255, 255, 255, alpha[2 - k]));
+                Entity.outlineEffect.Parameters["outlineAmount"].SetValue(0f);
+                Entity.outlineEffect.Techniques[0].Passes["Off"].Apply();
+            }
+            DrawFrameEnd(spriteBatch);
+        }
+
+        public override void Draw(SpriteBatch spriteBatch)
+        {
+            // Health bar drawn only when not Alive.
+            if (!Alive)
+            {
+                DrawHealthBar(spriteBatch);
+            }
+            // The shell effect marks an enemy that returns to its start after retaliating, as
+            // bosses do.
+            if (RetaliateReturnsToStart)
+            {
+                Entity.shellEffect.Parameters["shellAnimation"].SetValue(Entity.shellAnimation);
+                Entity.shellEffect.Techniques[0].Passes[0].Apply();
+                spriteBatch.Draw(frame, Position, Color.White);
+                Entity.shellEffect.Techniques[0].Passes["Off"].Apply();
+            }
+            else
+            {
+                spriteBatch.Draw(frame, Position, Color.White);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Alive is always true and Attacked does no damage, so this wraith can never be killed by
+    /// attacks.
+    /// </summary>
+    public class BossWraith : Wraith
+    {
+
+        public BossWraith(Point start)
+            : base(start)
+        {
+
+        }
+
+        public override bool Alive
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override bool ShowHealthBar
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public override bool RetaliateReturnsToStart
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Replaces the base Attacked entirely, so no health is lost; only the laugh plays.
+        /// </summary>
+        public override void Attacked()
+        {
+            AudioManager.WraithBossLaugh();
+        }
+    }
+
+    public class WraithBossManager : BossManager
+    {
+
+        public List<BossWraith> bossWraiths;
+
+        public WraithBossManager()
+        {
+            bossWraiths = new List<BossWraith>();
+        }
+
+        public override void Update()
+        {
+        }
+
+        public override bool Active
+        {
+            get
+            {
+                return true;
+            }
+        }
+    }
+
+    public class DarkHeart : Enemy
+    {
+
+        /// <summary>
+        /// turnsCount counts completed moves in one turn; a heart may take up to maxTurns steps
+        /// before yielding.
+        /// </summary>
+        protected int turnsCount;
+        protected const int maxTurns = 2;
+        protected double heartbeat;
+        protected bool heartHasBeat = true;
+
+        protected virtual bool StopOnAttack
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override int MaximumHealth { get { return 1; } }
+
+        /// <summary>
+        /// Never dies; a hit instead triggers the teleport in ConstantUpdate.
+        /// </summary>
+        public override bool Alive { get { return true; } }
+
+        public virtual int DarkeningAmount { get { return 310; } }
+
+        public override bool ShowHealthBar { get { return false; } }
+
+        public DarkHeart(Point start)
+            : base(start)
+        {
+            MovementSpeed = 0.2f;
+        }
+
+        public override void NameMe()
+        {
+            String[] list = new String[0];
+
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Hearts/ProfileList.txt")))
+            {
+                list = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            }
+
+            int num = Entity.random.Next(list.Length);
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Hearts/" + list[num] + ".txt")))
+            {
+                name = sr.ReadLine();
+                description = sr.ReadLine();
+                if (!sr.EndOfStream)
+                {
+                    description += "\n" + sr.ReadLine();
+                }
+            }
+        }
+
+        public override void LoadContent(ContentManager content)
+        {
+            BaseSpriteTexture = content.Load<Texture2D>("Entities/DarkHeart");
+        }
+
+        public override void Attacked()
+        {
+            AudioManager.HeartDeath();
+            base.Attacked();
+        }
+
+        public override void ProcessDecision(Player player, List<Enemy> enemies, int[,] tiles)
+        {
+            // PathFind is passed 30; any result other than the four directions means the heart
+            // skips its move.
+            moveDirection = PathFind(player, this, enemies, tiles, 30);
+            if (moveDirection == MoveDirection.Up)
+            {
+                MoveUp();
+            }
+            else if (moveDirection == MoveDirection.Down)
+            {
+                MoveDown();
+            }
+            else if (moveDirection == MoveDirection.Left)
+            {
+                MoveLeft();
+            }
+            else if (moveDirection == MoveDirection.Right)
+            {
+                MoveRight();
+            }
+            else
+            {
+                Skip();
+            }
+        }
+
+        /// <summary>
+        /// Clears only the per-step move state so the heart can take another step in the same turn;
+        /// unlike ResetMoveDirection it keeps turnsCount and heartHasBeat.
+        /// </summary>
+        protected void SoftResetMoveDirection()
+        {
+            AttackTarget = null;
+            moveDirection = MoveDirection.Undecided;
+            MoveProgress = 0f;
+        }
+
+        public override void ResetMoveDirection()
+        {
+            base.ResetMoveDirection();
+            turnsCount = 0;
+            // Each new turn waits for a full heartbeat before the heart may move again.
+            heartHasBeat = false;
+        }
+
+        public override void ConstantUpdate(Player player, List<Enemy> enemies, int[,] tiles, int[,] light, Point mousePosition)
+        {
+            // With MaximumHealth 1, any hit drops PercentHealth to 0 or below, so this branch acts
+            // as "was hit": it restores health and relocates the heart.
+            if (PercentHealth <= 0.85f)
+            {
+                DisplayHealth = 40;
+                Health = 1;
+                //Teleport to a random spot
+                List<Point> list = new List<Point>();
+                // Scans a fixed 16x12 tile grid; tiles with value 0 are counted as free.
+                for (int x = 0; x < 16; x++)
+                {
+                    for (int y = 0; y < 12; y++)
+                    {
+                        if (tiles[x, y] == 0)
+                        {
+                            list.Add(new Point(x, y));
+                        }
+                    }
+                }
+                // Iterates backwards so RemoveAt does not shift entries not yet visited. Tiles
+                // within distance 5 of the player are dropped only while more than 4 candidates
+                // remain, so the list is not emptied by distance alone.
+                for (int k = list.Count - 1; k >= 0; k--)
+                {
+                    if ((list[k].ToVector2() - player.NewPosition.ToVector2()).Length() < 5 && list.Count > 4)
+                    {
+                        list.RemoveAt(k);
+                        continue;
+                    }
+                    for (int m = 0; m < enemies.Count; m++)
+                    {
+                        // Tiles held by other enemies are excluded; this heart's own tile stays a
+                        // valid choice.
+                        if (list[k] == enemies[m].OldPosition && enemies[m] != this)
+                        {
+                            list.RemoveAt(k);
+                            break;
+                        }
+                    }
+                }
+                // Random.Next(0) returns 0, so an empty candidate list would make list[0] throw.
+                int num = Entity.random.Next(list.Count);
+                NewPosition = list[num];
+                OldPosition = list[num];
+                // Setting both positions and Still makes the move instant, with no in-between
+                // travel.
+                moveDirection = MoveDirection.Still;
+            }
+            if (!heartHasBeat)
+            {
+                heartbeat += 0.11;
+            }
+            // One beat lasts 1.5π radians of phase, about 43 frames at 0.11 per frame; the phase
+            // then resets to 0, which Heartbeat maps to no glow.
+            if (heartbeat > 1.5f * (double)Math.PI)
+            {
+                heartbeat = 0.0;
+                heartHasBeat = true;
+            }
+            base.ConstantUpdate(player, enemies, tiles, light, mousePosition);
+        }
+
+        public override bool Update(Player player, List<Enemy> enemies, int[,] tiles)
+        {
+            bool toReturn = false;
+            // Movement is held until the current beat has finished.
+            if (heartHasBeat)
+            {
+                toReturn = base.Update(player, enemies, tiles);
+            }
+            if (toReturn)
+            {
+                turnsCount++;
+                // The turn ends after maxTurns steps, or at once if the heart attacked and
+                // StopOnAttack holds; otherwise move state is cleared for another step.
+                if (turnsCount >= maxTurns || (StopOnAttack && AttackTarget != null))
+                {
+                    return true;
+                }
+                SoftResetMoveDirection();
+                return false;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public double Heartbeat()
+        {
+            if (heartbeat == 0) { return 0; }
+            // Two sharpened sine pulses offset by 1.8 rad give a double "lub-dub" beat; each is
+            // clamped at 0 and the sum capped at 1.
+            return Math.Min(1.0, Math.Max(0.0, Math.Pow(Math.Sin(heartbeat), 5.0)) + Math.Max(0.0, Math.Pow(Math.Sin(heartbeat - 1.8), 5.0)));
+        }
+
+        public override void DrawFrame(SpriteBatch spriteBatch)
+        {
+
+        }
+
+        public override void Draw(SpriteBatch spriteBatch)
+        {
+            spriteBatch.Draw(SpriteTexture, Position, new Rectangle(0, 0, 30, 30), new Color(255, 255, 255, 45));
+        }
+
+        public override void DrawOver(SpriteBatch spriteBatch)
+        {
+            Entity.outlineEffect.Parameters["outlineAmount"].SetValue(outline);
+            Entity.outlineEffect.Parameters["width"].SetValue(SpriteTexture.Width);
+            Entity.outlineEffect.Parameters["height"].SetValue(SpriteTexture.Height);
+            Entity.outlineEffect.Techniques[0].Passes[0].Apply();
+            // Glow alpha is scaled by PercentHealth and by the pulse, up to 200 at full health and
+            // peak beat.
+            spriteBatch.Draw(SpriteTexture, Position, new Rectangle(30, 0, 30, 30), new Color(255, 255, 255, (int)(PercentHealth * (int)(200 * Heartbeat()))));
+            Entity.outlineEffect.Parameters["outlineAmount"].SetValue(0f);
+            Entity.outlineEffect.Techniques[0].Passes["Off"].Apply();
+        }
+    }
+
+    public class LightDarkHeart : DarkHeart
+    {
+        public LightDarkHeart(Point start)
+            : base(start)
+        {
+        }
+
+        public override int DarkeningAmount { get { return 210; } }
+    }
+
+    public abstract class DarkHeartBoss : DarkHeart
+    {
+
+        private Texture2D alternativeTexture;
+        private bool vulnerable;
+
+        public DarkHeartBoss(Point start)
+            : base(start)
+        {
+
+        }
+
+        public bool Vulnerable
+        {
+            get
+            {
+                return vulnerable;
+            }
+            set
+            {
+                vulnerable = value;
+            }
+        }
+
+        /// <summary>
+        /// Before it becomes vulnerable the boss always counts as alive; after that it lives only
+        /// while Health &gt; 0.
+        /// </summary>
+        public override bool Alive
+        {
+            get
+            {
+                if (!vulnerable)
+                {
+                    return true;
+                }
+                else
+                {
+                    return Health > 0;
+                }
+            }
+        }
+
+        public override bool DoesCollision { get { return false; } }
+
+        public override int DarkeningAmount { get { return 170; } }
+
+        public override void LoadContent(ContentManager content)
+        {
+            base.LoadContent(content);
+            alternativeTexture = content.Load<Texture2D>("Entities/RedHeart");
+        }
+
+        public override Texture2D SpriteTexture
+        {
+            get
+            {
+                if (vulnerable)
+                {
+                    return alternativeTexture;
+                }
+                else
+                {
+                    return base.SpriteTexture;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Overrides without calling the base update, so the boss never teleports; it repeats the
+        /// heartbeat logic itself below.
+        /// </summary>
+        public override void ConstantUpdate(Player player, List<Enemy> enemies, int[,] tiles, int[,] light, Point mousePosition)
+        {
+            Rectangle tooltipRect = new Rectangle((int)(Position.X) * 2, (int)(Position.Y) * 2, Entity.tileSize * 2, Entity.tileSize * 2);
+            if (tooltipRect.Contains(mousePosition))
+            {
+                if (light[OldPosition.X * (2 * SettingsData.RayCastLevel + 1) + SettingsData.RayCastLevel, OldPosition.Y * (2 * SettingsData.RayCastLevel + 1) + SettingsData.RayCastLevel] > 0)
+                {
+                    // Steps of 1/8 from zero stop at exactly 0.875, the last value below 1 - 1/8.
+                    // Fading out is slower in darkness (1/16 per frame) and faster off hover (1/4
+                    // per frame).
+                    if (outline < 1.0f - (float)Math.Pow(0.5f, 3.0f))
+                    {
+                        outline += (float)Math.Pow(0.5f, 3.0f);
+                    }
+                }
+                else
+                {
+                    if (outline > 0.0f)
+                    {
+                        outline -= (float)Math.Pow(0.5f, 4.0f);
+                    }
+                }
+            }
+            else
+            {
+                if (outline > 0.0f)
+                {
+                    outline -= (float)Math.Pow(0.5f, 2.0f);
+                }
+            }
+            if (outline < 0.0f)
+            {
+                outline = 0.0f;
+            }
+            if (outline > 0.5f)
+            {
+                Tooltip.Render(new Point((int)(Position.X * 2f + 30.0f), (int)(Position.Y * 2f + 30.0f)), name + "\n" + (ShowHealthBar ? Health.ToString() : "?") + " HP\n" + description);
+            }
+            if (vulnerable)
+            {
+                // DisplayHealth moves by one unit per frame toward 40 * Health / MaximumHealth
+                // (integer division), so the bar slides rather than jumping.
+                if (DisplayHealth < 40 * Health / MaximumHealth)
+                {
+                    DisplayHealth++;
+                }
+                else if (DisplayHealth > 40 * Health / MaximumHealth)
+                {
+                    DisplayHealth--;
+                }
+            }
+            if (!heartHasBeat)
+            {
+                heartbeat += 0.11;
+            }
+            if (heartbeat > 1.5f * (double)Math.PI)
+            {
+                heartbeat = 0.0;
+                heartHasBeat = true;
+            }
+        }
+
+        public override void DrawOver(SpriteBatch spriteBatch)
+        {
+            Entity.outlineEffect.Parameters["outlineAmount"].SetValue(outline);
+            Entity.outlineEffect.Parameters["width"].SetValue(SpriteTexture.Width);
+            Entity.outlineEffect.Parameters["height"].SetValue(SpriteTexture.Height);
+            Entity.outlineEffect.Techniques[0].Passes[0].Apply();
+            spriteBatch.Draw(SpriteTexture, Position, new Rectangle(30, 0, 30, 30), new Color(255, 255, 255, (int)(PercentHealth * (int)(200 * Heartbeat()))));
+            Entity.outlineEffect.Parameters["outlineAmount"].SetValue(0f);
+            Entity.outlineEffect.Techniques[0].Passes["Off"].Apply();
+        }
+    }
+}
