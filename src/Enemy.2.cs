@@ -684,4 +684,96 @@ namespace DarkHeartDungeon
             Entity.outlineEffect.Techniques[0].Passes["Off"].Apply();
         }
     }
+
+    public class DarkHeartBossLeader : DarkHeartBoss
+    {
+        public DarkHeartBossLeader(Point start)
+            : base(start)
+        {
+
+        }
+    }
+
+    /// <summary>
+    /// Keeps the chain: steps into the tile that the heart boss ahead of it in the enemy list is
+    /// leaving. With none ahead, it leads as a dark heart does.
+    /// </summary>
+    public class DarkHeartBossFollower : DarkHeartBoss
+    {
+        public DarkHeartBossFollower(Point start)
+            : base(start)
+        {
+
+        }
+
+        public override void ProcessDecision(Player player, List<Enemy> enemies, int[,] tiles)
+        {
+            DarkHeartBoss ahead = null;
+            for (int i = enemies.IndexOf(this) - 1; i >= 0 && ahead == null; i--)
+            {
+                ahead = enemies[i] as DarkHeartBoss;
+            }
+            if (ahead == null)
+            {
+                base.ProcessDecision(player, enemies, tiles);
+                return;
+            }
+            // The one ahead has already decided this frame, so its OldPosition is the tile it
+            // leaves; if it stays, so does this one.
+            Point step = ahead.OldPosition - OldPosition;
+            if (ahead.NewPosition == ahead.OldPosition || step == Point.Zero)
+            {
+                Skip();
+            }
+            else if (Math.Abs(step.Y) >= Math.Abs(step.X))
+            {
+                if (step.Y < 0) MoveUp(); else MoveDown();
+            }
+            else
+            {
+                if (step.X < 0) MoveLeft(); else MoveRight();
+            }
+        }
+    }
+
+    public class DarkHeartBossManager : BossManager
+    {
+        public List<DarkHeartBoss> bossHearts;
+
+        public DarkHeartBossManager()
+        {
+            bossHearts = new List<DarkHeartBoss>();
+        }
+
+        /// <summary>
+        /// Only the first heart in the list is vulnerable; when it dies it is removed and the next
+        /// call makes the following heart vulnerable with full health.
+        /// </summary>
+        public override void Update()
+        {
+            if (bossHearts.Count > 0)
+            {
+                if (bossHearts[0].Vulnerable)
+                {
+                    if (!bossHearts[0].Alive)
+                    {
+                        bossHearts.RemoveAt(0);
+                    }
+                }
+                else
+                {
+                    bossHearts[0].Vulnerable = true;
+                    bossHearts[0].Health = bossHearts[0].MaximumHealth;
+                }
+            }
+        }
+
+        public override bool Active
+        {
+            get
+            {
+                return bossHearts.Count > 0;
+            }
+        }
+    }
 }

@@ -401,7 +401,7 @@ namespace DarkHeartDungeon
             int mGoX = ControlHelper.X - touchPoint.X;
             float mGoY = Math.Abs(ControlHelper.Y - touchPoint.Y);
             float mGoXLinear = Math.Abs(mGoX) * 1.3f;
-            return false;	
+            return ControlHelper.Y < touchPoint.Y && mGoY > minimumMouseMotion && mGoY > mGoXLinear;
         }
         private bool MouseDown()
         {
@@ -409,7 +409,7 @@ namespace DarkHeartDungeon
             int mGoX = ControlHelper.X - touchPoint.X;
             float mGoY = Math.Abs(ControlHelper.Y - touchPoint.Y);
             float mGoXLinear = Math.Abs(mGoX) * 1.3f;
-            return false;	
+            return ControlHelper.Y > touchPoint.Y && mGoY > minimumMouseMotion && mGoY > mGoXLinear;
         }
         private bool MouseLeft()
         {
@@ -419,7 +419,7 @@ namespace DarkHeartDungeon
             int mGoY = ControlHelper.Y - touchPoint.Y;
             float mGoXLinear = Math.Abs(mGoX);
             float mGoYLinear = Math.Abs(mGoY) * 1.3f;
-            return false;
+            return mGoX < -minimumMouseMotion && mGoXLinear > mGoYLinear;
         }
 
         private bool MouseRight()
@@ -430,13 +430,14 @@ namespace DarkHeartDungeon
             int mGoY = ControlHelper.Y - touchPoint.Y;
             float mGoXLinear = Math.Abs(mGoX);
             float mGoYLinear = Math.Abs(mGoY) * 1.3f;
-            return false;
+            return mGoX > minimumMouseMotion && mGoXLinear > mGoYLinear;
         }
         
         private bool MouseDoubleClick()
         {
+            bool wasDoubleClick = doubleClick;
             doubleClick = false;
-            return false;
+            return wasDoubleClick;
         }
 
         /// <summary>
