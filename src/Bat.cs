@@ -245,7 +245,7 @@ namespace DarkHeartDungeon
                 if (lookDirection == MoveDirection.Left)
                     spriteBatch.Draw(SpriteTexture, Vector2.Zero, new Rectangle(0, (int)frameCount * 30, 30, 30), Color.White);
                 else if (lookDirection == MoveDirection.Right)
-                    spriteBatch.Draw(SpriteTexture, Vector2.Zero, null, new Rectangle(0, (int)frameCount * 30, 30, 30), null, 0, null, Color.White, SpriteEffects.FlipHorizontally, 0);
+                    spriteBatch.Draw(SpriteTexture, Vector2.Zero, new Rectangle(0, (int)frameCount * 30, 30, 30), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0);
             }
             else
             {
@@ -257,7 +257,7 @@ namespace DarkHeartDungeon
                 if (lookDirection == MoveDirection.Left)
                     spriteBatch.Draw(SpriteTexture, Vector2.Zero, new Rectangle(30, (int)(deathAnimation * 4) * 30, 30, 30), new Color(255, 255, 255, 255 - (int)(deathAnimation * 110f)));
                 else if (lookDirection == MoveDirection.Right)
-                    spriteBatch.Draw(SpriteTexture, Vector2.Zero, null, new Rectangle(30, (int)(deathAnimation * 4f) * 30, 30, 30), null, 0, null, new Color(255, 255, 255, 255 - (int)(deathAnimation * 110f)), SpriteEffects.FlipHorizontally, 0);
+                    spriteBatch.Draw(SpriteTexture, Vector2.Zero, new Rectangle(30, (int)(deathAnimation * 4f) * 30, 30, 30), new Color(255, 255, 255, 255 - (int)(deathAnimation * 110f)), 0, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0);
             }
 
             DrawFrameEnd(spriteBatch);

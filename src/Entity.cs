@@ -18,6 +18,11 @@ namespace DarkHeartDungeon
         public MoveDirection moveDirection;
         private bool _moveFailed;
 
+        /// <summary>
+        /// The tile size in pixels.
+        /// </summary>
+        public const int tileSize = 30;
+
         public Point OldPosition
         {
             get { return _oldPosition; }
@@ -593,7 +598,7 @@ namespace DarkHeartDungeon
         protected void DrawFrameBegin(SpriteBatch spriteBatch)
         {
             graphicsDevice.SetRenderTarget(frame);
-            graphicsDevice.Clear(Color.TransparentBlack);
+            graphicsDevice.Clear(Color.Transparent);
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null, null);
             outlineEffect.Parameters["outlineAmount"].SetValue(outline);
             outlineEffect.Parameters["width"].SetValue(SpriteTexture.Width);

@@ -150,8 +150,8 @@ namespace DarkHeartDungeon
                 new Rectangle(
                     GraphicsDevice.Viewport.Width / 2 + ScreenRenderTarget2D.XOffset, 
                     GraphicsDevice.Viewport.Height / 2 + ScreenRenderTarget2D.YOffset, 
-                    graphics.PreferredBackBufferWidth, 
-                    graphics.PreferredBackBufferHeight), 
+                    GraphicsDevice.Viewport.Width, 
+                    GraphicsDevice.Viewport.Height), 
                 new Rectangle(0, 0, 1280, 720), //this is the render target
                 Color.White, ScreenRenderTarget2D.Rotation, new Vector2(640, 360), 
                 SpriteEffects.None, 0);

@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -231,14 +230,14 @@ static float distanceToPlayer = 1;
                 else if (lookDirection == MoveDirection.Right)
                 {
                     // Facing right reuses the left-facing sheet mirrored horizontally.
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), null, 0f, null, Color.White, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     if (name == "Kelly")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), null, 0f, null, new Color(255, 10, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), new Color(255, 10, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                     else if (name == "Sarah")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), null, 0f, null, new Color(10, 255, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), new Color(10, 255, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                 }
             }
@@ -260,14 +259,14 @@ static float distanceToPlayer = 1;
                 }
                 else if (lookDirection == MoveDirection.Right)
                 {
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), null, 0f, null, Color.White, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     if (name == "Kelly")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), null, 0f, null, new Color(255, 10, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), new Color(255, 10, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                     else if (name == "Sarah")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), null, 0f, null, new Color(10, 255, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), new Color(10, 255, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                 }
 
@@ -288,14 +287,14 @@ static float distanceToPlayer = 1;
                 }
                 else if (lookDirection == MoveDirection.Right)
                 {
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(0, 0, 30, 30), null, 0f, null, Color.White, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(0, 0, 30, 30), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     if (name == "Kelly")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(0, 0, 30, 30), null, 0f, null, new Color(255, 10, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(0, 0, 30, 30), new Color(255, 10, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                     else if (name == "Sarah")
                     {
-                        spriteBatch.Draw(bow, new Vector2(0, 0), null, new Rectangle(0, 0, 30, 30), null, 0f, null, new Color(10, 255, 10), SpriteEffects.FlipHorizontally, 0f);
+                        spriteBatch.Draw(bow, new Vector2(0, 0), new Rectangle(0, 0, 30, 30), new Color(10, 255, 10), 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                     }
                 }
             }
@@ -380,7 +379,7 @@ static float distanceToPlayer = 1;
                 }
                 else if (lookDirection == MoveDirection.Right)
                 {
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), null, 0f, null, parent.BossColor, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(30, 30 * (int)((39 - DisplayHealth) / 4f), 30, 30), parent.BossColor, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                 }
             }
             else if (moveDirection != MoveDirection.Still)
@@ -391,7 +390,7 @@ static float distanceToPlayer = 1;
                 }
                 else if (lookDirection == MoveDirection.Right)
                 {
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), null, 0f, null, parent.BossColor, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(0, 30 * ((int)(MoveProgress * 10) % 10), 30, 30), parent.BossColor, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                 }
             }
             else
@@ -402,7 +401,7 @@ static float distanceToPlayer = 1;
                 }
                 else if (lookDirection == MoveDirection.Right)
                 {
-                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), null, new Rectangle(0, 0, 30, 30), null, 0f, null, parent.BossColor, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(SpriteTexture, new Vector2(0, 0), new Rectangle(0, 0, 30, 30), parent.BossColor, 0f, Vector2.Zero, 1f, SpriteEffects.FlipHorizontally, 0f);
                 }
             }
 

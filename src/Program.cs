@@ -1,0 +1,11 @@
+namespace DarkHeartDungeon
+{
+    public static class Program
+    {
+        static void Main()
+        {
+            using (GameMain game = new GameMain())
+                game.Run();
+        }
+    }
+}
