@@ -718,8 +718,13 @@ namespace DarkHeartDungeon
                 base.ProcessDecision(player, enemies, tiles);
                 return;
             }
-            // The one ahead has already decided this frame, so its OldPosition is the tile it
-            // leaves; if it stays, so does this one.
+            // Until the one ahead has chosen its step, this one waits for the next frame.
+            if (ahead.moveDirection == MoveDirection.Undecided && ahead.Alive)
+            {
+                return;
+            }
+            // The one ahead has decided, so its OldPosition is the tile it leaves; if it stays,
+            // so does this one.
             Point step = ahead.OldPosition - OldPosition;
             if (ahead.NewPosition == ahead.OldPosition || step == Point.Zero)
             {
