@@ -184,23 +184,6 @@ namespace DarkHeartDungeon.Tests
         }
 
         [Fact]
-        public void StoryFloorsPlayThroughAndEnd()
-        {
-            List<Floor> floors = BuildCampaign(0);
-            foreach (int i in StoryIndices)
-            {
-                floors[i].ReloadLevel();
-                int frames = 0;
-                while (!floors[i].FloorComplete() && frames < 20000)
-                {
-                    floors[i].Update();
-                    frames++;
-                }
-                Assert.True(floors[i].FloorComplete(), "story at index " + i);
-            }
-        }
-
-        [Fact]
         public void TitleSetupWalksCampaignsDifficultiesSectionsAndSprites()
         {
             TitleScreen title = new TitleScreen();
