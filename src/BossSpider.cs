@@ -134,8 +134,7 @@ namespace DarkHeartDungeon
                         bossSpiders.RemoveAt(i);
                 }
 
-                // Hatches three distinct spiders at once, so with fewer than three left nothing
-                // more hatches and the remaining eggs stay forever.
+                // Hatches three distinct spiders at once; fewer than three left hatch together.
                 if (bossSpiders.Count >= 3)
                 {
                     int r = random.Next(bossSpiders.Count), t = random.Next(bossSpiders.Count), q = random.Next(bossSpiders.Count);
@@ -159,6 +158,15 @@ namespace DarkHeartDungeon
                     bossSpiders[q].vulnerable = true;
                     bossSpiders[q].Health = bossSpiders[q].MaximumHealth;
                     bossSpiders[q].NameMe();
+                }
+                else
+                {
+                    for (int i = 0; i < bossSpiders.Count; i++)
+                    {
+                        bossSpiders[i].vulnerable = true;
+                        bossSpiders[i].Health = bossSpiders[i].MaximumHealth;
+                        bossSpiders[i].NameMe();
+                    }
                 }
             }
         }

@@ -114,7 +114,7 @@ namespace DarkHeartDungeon
             graphics.GraphicsDevice.SetRenderTarget(temp);
             graphics.GraphicsDevice.Clear(Color.Black);
 
-            // A new SpriteBatch is created on every frame.
+            // A new SpriteBatch is created on every frame and disposed at its end.
             SpriteBatch spriteBatch = new SpriteBatch(graphics.GraphicsDevice);
             spriteBatch.Begin();
 
@@ -130,6 +130,7 @@ namespace DarkHeartDungeon
             spriteBatch.Draw(temp, new Vector2(ScreenRenderTarget2D.XOffset, ScreenRenderTarget2D.YOffset), 
                 new Rectangle(0, 0, 1280, 720), Color.White,ScreenRenderTarget2D.Rotation,new Vector2(640,360),1.0f,SpriteEffects.None,0);
             spriteBatch.End();
+            spriteBatch.Dispose();
             base.Draw(gameTime);
         }
 

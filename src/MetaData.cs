@@ -114,7 +114,7 @@ namespace DarkHeartDungeon
                             }
                         }
                     }
-                    catch (NullReferenceException)
+                    catch (Exception e) when (e is NullReferenceException || e is ArgumentNullException)
                     {
                         // A short file clears the sections, but floors, credits and story values
                         // read before the failure remain.
@@ -132,8 +132,14 @@ namespace DarkHeartDungeon
         /// </summary>
         public static bool Exists()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-            return store.FileExists(metaFile);
+            try
+            {
+                using(TitleContainer.OpenStream(metaFile)) return true;
+            }
+            catch(FileNotFoundException)
+            {
+                return false;
+            }
         }
         
         /// <summary>

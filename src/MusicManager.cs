@@ -36,8 +36,9 @@ namespace DarkHeartDungeon
                 if (currentSong != value)
                 {
                     // Only a theme that was actually set gets faded out; the first assignment
-                    // starts with no fade.
-                    if (currentSong != null)
+                    // starts with no fade, and a theme that never started while another fades is
+                    // simply replaced.
+                    if (currentSong != null && previousSong == null)
                     {
                         previousSongLeft = 100;
                         previousSong = currentSong;
@@ -157,7 +158,8 @@ namespace DarkHeartDungeon
 
         /// <summary>
         /// Pausing before stopping ends each instance immediately. All six themes are stopped so
-        /// that none keeps playing through a stale reference.
+        /// that none keeps playing through a stale reference, and none is wanted any more, so
+        /// Update starts none again.
         /// </summary>
         public static void FullStop()
         {
@@ -180,6 +182,9 @@ namespace DarkHeartDungeon
                 batThemeInstance.Stop();
                 wraithThemeInstance.Stop();
                 heartThemeInstance.Stop();
+
+                currentSong = null;
+                previousSong = null;
             }
         }
 

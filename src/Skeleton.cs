@@ -136,21 +136,21 @@ static float distanceToPlayer = 1;
         /// </summary>
         public static void CalculateDistanceForSkeletons(Player player, List<Enemy> enemies)
         {
-            distanceToPlayer = 12;
+            distanceToPlayer = 144;
             for (int loop = 0; loop < enemies.Count; loop++)
             {
                 if (enemies[loop] is Skeleton && enemies[loop].Health > 0)
                 {
-                    float enemyDist = ((enemies[loop].OldPosition - player.OldPosition).ToVector2()).Length();
+                    float enemyDist = ((enemies[loop].OldPosition - player.OldPosition).ToVector2()).LengthSquared();
                     if (enemyDist < distanceToPlayer)
                     {
                         distanceToPlayer = enemyDist;
                     }
                 }
             }
-            // The loop keeps the smallest squared-free distance capped at 12, then takes its root,
-            // so with no living skeleton nearby the result is sqrt(12), about 3.46; a skeleton 4
-            // tiles away also leaves it at 3.46 since 4 is above the cap.
+            // The loop keeps the smallest squared distance capped at 144, then takes its root, so
+            // a skeleton 4 tiles away gives 4 and with no living skeleton within 12 tiles the
+            // result is 12.
             distanceToPlayer = (float)(Math.Sqrt(distanceToPlayer));
         }
 

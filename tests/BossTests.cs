@@ -10,6 +10,7 @@ namespace DarkHeartDungeon.Tests
         [Theory]
         [InlineData("eyeboss", "4 3", "11 3")]
         [InlineData("spiderboss", "4 3", "5 3", "6 3", "7 3", "8 3", "9 3")]
+        [InlineData("spiderboss", "4 3", "5 3", "6 3", "7 3")]
         [InlineData("skeletonboss", "4 3", "11 3")]
         public void AFinishedBossFightGivesOneKey(params string[] boss)
         {

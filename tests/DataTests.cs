@@ -75,6 +75,7 @@ namespace DarkHeartDungeon.Tests
             Assert.Equal(new[] { "Eyes", "Spiders", "Bats", "Skeletons", "Wraiths", "Hearts" }, MetaData.FloorSections);
             Assert.Equal(new[] { 0, 9, 17, 24, 32, 40 }, MetaData.FloorSectionNumbers);
             Assert.Equal(new[] { 1, 41 }, MetaData.Stories);
+            Assert.True(MetaData.Exists());
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace DarkHeartDungeon.Tests
@@ -122,6 +124,26 @@ namespace DarkHeartDungeon.Tests
             Assert.True(a[0] < 1);
             for (int i = 0; i < 100 && !s.FloorComplete(); i++) s.Update();
             Assert.True(s.FloorComplete());
+        }
+
+        [Fact]
+        public void ANewThemeStartsOnceTheFadingOneHasStoppedAndFullStopEndsTheMusic()
+        {
+            MusicManager.LoadContent(TestGame.ContentManager);
+            SoundEffectInstance Theme(string name) => (SoundEffectInstance)typeof(MusicManager)
+                .GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            MusicManager.PlayBaseTheme();
+            MusicManager.Update();
+            MusicManager.PlaySpiderTheme();
+            MusicManager.Update();
+            MusicManager.PlayBatTheme();    // while the base theme still fades
+            for (int i = 0; i < 101; i++) MusicManager.Update();
+            Assert.Equal(SoundState.Stopped, Theme("baseThemeInstance").State);
+            Assert.Equal(SoundState.Playing, Theme("batThemeInstance").State);
+
+            MusicManager.FullStop();
+            MusicManager.Update();
+            Assert.Equal(SoundState.Stopped, Theme("batThemeInstance").State);
         }
 
         [Fact]

@@ -138,6 +138,7 @@ namespace DarkHeartDungeon.Tests
             Assert.Equal(new Point(14, 1), e[4].OldPosition);   // the bat flies right, then turns up at the wall
             Assert.Equal(1, Play.Tiles(f)[8, 5]);                // the skeleton opened the door
             Assert.Equal(new Point(9, 5), e[5].OldPosition);
+            Assert.Equal(5f, e[5].DistanceToPlayer);            // its footsteps fall off with the distance
             Assert.Equal(new Point(4, 3), e[6].OldPosition);    // the heart takes two steps
 
             // Wraiths fade out in bright light and show in the dark.
