@@ -385,6 +385,9 @@ namespace DarkHeartDungeon
 			}
 			// 480 by 360 is the 16 by 12 grid at 30 pixels. Both targets hold the unscaled shadow
 			// image, and scaleMatrix doubles it on screen.
+			// ReloadLevel makes this run again, so the targets of the last load are released.
+			this.shadowmap?.Dispose();
+			this.intermediary?.Dispose();
 			this.shadowmap = new RenderTarget2D(BasicFloor.graphicsDevice, 480, 360);
 			this.intermediary = new RenderTarget2D(BasicFloor.graphicsDevice, 480, 360);
 			this.shadowblur = content.Load<Effect>("shadowblur");
@@ -476,7 +479,7 @@ namespace DarkHeartDungeon
 				}
 				else
 				{
-					this.enemies.RemoveAt(i);
+					this.enemies.RemoveAt(i--);
 				}
 			}
 			this.player.ConstantUpdate(this.player, this.enemies, this.tiles, this.light, position);
@@ -694,10 +697,13 @@ namespace DarkHeartDungeon
 			int num = (int)(center.X / 30f * (float)this.raycastLevel);
 			int num2 = (int)(center.Y / 30f * (float)this.raycastLevel);
 			// Each cell keeps the brightest ray that reaches it, so overlapping sources do not add
-			// together.
-			if ((float)this.light[num, num2] < strength)
+			// together. Sources are cast in parallel, so the check and the write are one step.
+			lock (this.light)
 			{
-				this.light[num, num2] = (int)strength;
+				if ((float)this.light[num, num2] < strength)
+				{
+					this.light[num, num2] = (int)strength;
+				}
 			}
 			Vector2 vector = center + direction;
 			// This is the bounds check for the next step, done before the tiles lookup, because

@@ -638,9 +638,9 @@ namespace DarkHeartDungeon
         protected void DrawHealthBar(SpriteBatch spriteBatch)
         {
             // Each bar size has its own 5-pixel row in the bar texture, picked by MaximumHealth.
-            // The green width is 1 + displayHealth/2, which covers the 22-pixel red width at 40.
+            // The green width grows from 1 pixel at 0 to the whole 22-pixel red width at 40.
             spriteBatch.Draw(_barTexture, Position + new Vector2(4, -3), new Rectangle(0, 5 * (MaximumHealth - 1), 22, 5), new Color(205, 0, 0, 255)); //Red background
-            spriteBatch.Draw(_barTexture, Position + new Vector2(4, -3), new Rectangle(0, 5 * (MaximumHealth - 1), (1 + _displayHealth / 2), 5), new Color(50, 255, 50, 255)); //Green foreground
+            spriteBatch.Draw(_barTexture, Position + new Vector2(4, -3), new Rectangle(0, 5 * (MaximumHealth - 1), (1 + _displayHealth * 21 / 40), 5), new Color(50, 255, 50, 255)); //Green foreground
         }
 
         public virtual void DrawOver(SpriteBatch spriteBatch)

@@ -115,15 +115,15 @@ namespace DarkHeartDungeon
                 }
                 else
                 {
-                    // Assigning false has no effect here; these lines leave earned trophies set.
-                    EyePoker = false; Arachnicide = false; Extermination = false; 
-                    SkullCrusher = false; Exorcist = false; HeartBreaker = false; 
+                    // The fields are cleared directly, since the setters only OR.
+                    eyePoker = false; arachnicide = false; extermination = false; 
+                    skullCrusher = false; exorcist = false; heartBreaker = false; 
                 }
             }
             catch(Exception)
             {
-                EyePoker = false; Arachnicide = false; Extermination = false; 
-                SkullCrusher = false; Exorcist = false; HeartBreaker = false; 
+                eyePoker = false; arachnicide = false; extermination = false; 
+                skullCrusher = false; exorcist = false; heartBreaker = false; 
             }
         }
         

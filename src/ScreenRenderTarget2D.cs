@@ -42,7 +42,7 @@ namespace DarkHeartDungeon
                 else if (screenDirection == ScreenDirection.RIGHT)
                     return (int)((0.5f - Math.Abs(0.5f - offsetProgress)) * distance);
                 else if (screenDirection == ScreenDirection.SHAKE)
-                    return (5 - random.Next(9));
+                    return (4 - random.Next(9));
                 else
                     return 0;
             }

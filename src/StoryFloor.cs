@@ -98,6 +98,8 @@ namespace DarkHeartDungeon
 
         public override void ReloadLevel()
         {
+            fadingOut = false;
+            hold = 0;
             LoadData();
         }
 
@@ -147,7 +149,6 @@ namespace DarkHeartDungeon
             }
             else
             {
-                // The hold counter is never reset, so a reload skips the hold.
                 if (hold < holdDuration)
                 {
                     hold++;

@@ -276,7 +276,7 @@ namespace DarkHeartDungeon
           // Points at coordinate zero or below are skipped, so the rays enter the texture from
           // outside without wrapping into other rows.
           if (end.X > 0 && end.Y > 0)
-            backgroundValues[(int)end.X + lightWidth * (int)end.Y] += lightIncrement;
+            Interlocked.Add(ref backgroundValues[(int)end.X + lightWidth * (int)end.Y], lightIncrement);
 
           end += delta;
         }

@@ -53,16 +53,17 @@ namespace DarkHeartDungeon
                 int height = (int)font.MeasureString(text).Y;
 
                 // Tries above-left, above-right, below-left, then below-right of the point, taking
-                // the first that fits inside a 1280x720 screen with a 30 pixel gap plus a small
-                // margin. For a 200x40 text at (100, 300), above-left fails since 100 < 233, so it
-                // moves to (130, 230). If none fits, the point stays where it is.
+                // the first where the box (the text plus 8) fits inside a 1280x720 screen with a
+                // 30 pixel gap plus a small margin. For a 200x40 text at (100, 300), above-left
+                // fails since 100 < 233, so it moves to (130, 230). If none fits, the point stays
+                // where it is.
                 if (point.X > width + 33 && point.Y > height + 33)
                     point += new Point(-width - 30, -height - 30);
-                else if (point.X + 33 < 1280 && point.Y > height + 33)
+                else if (point.X + width + 41 < 1280 && point.Y > height + 33)
                     point += new Point(30, -height - 30);
-                else if (point.X > width + 33 && point.Y + 33 < 720)
+                else if (point.X > width + 33 && point.Y + height + 41 < 720)
                     point += new Point(-width - 30, 30);
-                else if (point.X + 33 < 1280 && point.Y + 33 < 720)
+                else if (point.X + width + 41 < 1280 && point.Y + height + 41 < 720)
                     point += new Point(30, 30);
 
                 // Nine-slice frame: 4x4 corners from the texture, edges and centre stretched to

@@ -40,7 +40,7 @@ namespace DarkHeartDungeon.Tests
             bool moved = false;
             for (int i = 0; i < 9; i++)
             {
-                Assert.InRange(ScreenRenderTarget2D.XOffset, -3, 5);
+                Assert.InRange(ScreenRenderTarget2D.XOffset, -4, 4);
                 Assert.InRange(ScreenRenderTarget2D.Rotation, -0.016f, 0.016f);
                 moved |= ScreenRenderTarget2D.XOffset != 0 || ScreenRenderTarget2D.YOffset != 0 || ScreenRenderTarget2D.Rotation != 0;
                 ScreenRenderTarget2D.Update();
