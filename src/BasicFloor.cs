@@ -78,8 +78,7 @@ namespace DarkHeartDungeon
 		}
 		protected override void LoadHeader(StreamReader stream)
 		{
-			string text = stream.ReadLine();
-			this.title = text;
+			this.title = stream.ReadLine();
 		}
 		/// <summary>
 		/// Level file layout: a header line, then 12 rows of 16 space-separated tile codes, then
@@ -91,14 +90,11 @@ namespace DarkHeartDungeon
 			using (StreamReader streamReader = new StreamReader(TitleContainer.OpenStream(base.fileName)))
 			{
 				this.LoadHeader(streamReader);
-				int num = 0;
-				List<Point> list = new List<Point>();
+				int chestCount = 0;
+				List<Point> chestCandidates = new List<Point>();
 				for (int i = 0; i < 12; i++)
 				{
-					string[] array = streamReader.ReadLine().Split(new char[]
-					{
-						' '
-					});
+					string[] row = streamReader.ReadLine().Split(' ');
 					for (int j = 0; j < 16; j++)
 					{
 						// The floor texture is rolled again on every load, so a reloaded level can
@@ -109,21 +105,21 @@ namespace DarkHeartDungeon
 						// in reading order, becomes a 3 instead.
 						if (SaveData.Difficulty < 2)
 						{
-							int num2 = int.Parse(array[j]);
-							if (num2 == 8)
+							int code = int.Parse(row[j]);
+							if (code == 8)
 							{
 								this.tiles[j, i] = 3;
-								list.Add(new Point(j, i));
+								chestCandidates.Add(new Point(j, i));
 							}
 							else
 							{
-								this.tiles[j, i] = num2;
+								this.tiles[j, i] = code;
 							}
 						}
-						else if (int.Parse(array[j]) == 5)
+						else if (int.Parse(row[j]) == 5)
 						{
-							num++;
-							if (num % 2 == 0)
+							chestCount++;
+							if (chestCount % 2 == 0)
 							{
 								this.tiles[j, i] = 3;
 							}
@@ -134,155 +130,137 @@ namespace DarkHeartDungeon
 						}
 						else
 						{
-							int num3 = int.Parse(array[j]);
-							if (num3 == 8)
+							int code = int.Parse(row[j]);
+							if (code == 8)
 							{
 								this.tiles[j, i] = 3;
-								list.Add(new Point(j, i));
+								chestCandidates.Add(new Point(j, i));
 							}
 							else
 							{
-								this.tiles[j, i] = num3;
+								this.tiles[j, i] = code;
 							}
 						}
 					}
 				}
 				// With two or more code 8 cells, exactly one of them at random becomes tile 5 and
 				// the rest stay 3. A single candidate stays 3.
-				if (list.Count >= 2)
+				if (chestCandidates.Count >= 2)
 				{
-					Point point = list[this.random.Next(list.Count)];
-					this.tiles[point.X, point.Y] = 5;
+					Point chest = chestCandidates[this.random.Next(chestCandidates.Count)];
+					this.tiles[chest.X, chest.Y] = 5;
 				}
 				this.enemies = new List<Enemy>();
 				// Each line's first token is a keyword. Lines with an unknown keyword are skipped.
 				while (!streamReader.EndOfStream)
 				{
-					string[] array = streamReader.ReadLine().Split(new char[]
+					string[] words = streamReader.ReadLine().Split(' ');
+					if (words[0] == "player")
 					{
-						' '
-					});
-					if (array[0] == "player")
-					{
-						this.player = new Player(new Point(int.Parse(array[1]), int.Parse(array[2])));
+						this.player = new Player(new Point(int.Parse(words[1]), int.Parse(words[2])));
 					}
-					else if (array[0] == "checkpoint")
+					else if (words[0] == "checkpoint")
 					{
-						this.player.AddCheckpoint(new Point(int.Parse(array[1]), int.Parse(array[2])));
+						this.player.AddCheckpoint(new Point(int.Parse(words[1]), int.Parse(words[2])));
 					}
-					else if (array[0] == "useanycheckpoint")
+					else if (words[0] == "useanycheckpoint")
 					{
 						this.player.UseAnyCheckpoint = true;
 					}
-					else if (array[0] == "eye")
+					else if (words[0] == "eye")
 					{
-						this.enemies.Add(new Eye(new Point(int.Parse(array[1]), int.Parse(array[2]))));
+						this.enemies.Add(new Eye(new Point(int.Parse(words[1]), int.Parse(words[2]))));
 					}
-					else if (array[0] == "eyeup")
+					else if (words[0] == "eyeup")
 					{
 						// The second argument is a direction code passed on to EyeStuck: 1 for
 						// "eyeup" and 4 for "eyeright".
-						this.enemies.Add(new EyeStuck(new Point(int.Parse(array[1]), int.Parse(array[2])), 1));
+						this.enemies.Add(new EyeStuck(new Point(int.Parse(words[1]), int.Parse(words[2])), 1));
 					}
-					else if (array[0] == "eyeright")
+					else if (words[0] == "eyeright")
 					{
-						this.enemies.Add(new EyeStuck(new Point(int.Parse(array[1]), int.Parse(array[2])), 4));
+						this.enemies.Add(new EyeStuck(new Point(int.Parse(words[1]), int.Parse(words[2])), 4));
 					}
-					else if (array[0] == "eyeboss")
+					else if (words[0] == "eyeboss")
 					{
 						this.bossManager = new EyeBossManager();
 						while (!streamReader.EndOfStream)
 						{
-							string[] array2 = streamReader.ReadLine().Split(new char[]
-							{
-								' '
-							});
-							BossEye bossEye = new BossEye(new Point(int.Parse(array2[0]), int.Parse(array2[1])));
+							string[] coordinates = streamReader.ReadLine().Split(' ');
+							BossEye bossEye = new BossEye(new Point(int.Parse(coordinates[0]), int.Parse(coordinates[1])));
 							this.enemies.Add(bossEye);
 							((EyeBossManager)this.bossManager).bossEyes.Add(bossEye);
 						}
 					}
-					else if (array[0] == "spider")
+					else if (words[0] == "spider")
 					{
-						this.enemies.Add(new Spider(new Point(int.Parse(array[1]), int.Parse(array[2]))));
+						this.enemies.Add(new Spider(new Point(int.Parse(words[1]), int.Parse(words[2]))));
 					}
-					else if (array[0] == "spiderboss")
+					else if (words[0] == "spiderboss")
 					{
 						this.bossManager = new SpiderBossManager();
 						while (!streamReader.EndOfStream)
 						{
-							string[] array3 = streamReader.ReadLine().Split(new char[]
-							{
-								' '
-							});
-							BossSpider bossSpider = new BossSpider(new Point(int.Parse(array3[0]), int.Parse(array3[1])));
+							string[] coordinates = streamReader.ReadLine().Split(' ');
+							BossSpider bossSpider = new BossSpider(new Point(int.Parse(coordinates[0]), int.Parse(coordinates[1])));
 							this.enemies.Add(bossSpider);
 							((SpiderBossManager)this.bossManager).bossSpiders.Add(bossSpider);
 						}
 					}
-					else if (array[0] == "bat")
+					else if (words[0] == "bat")
 					{
 						// The fourth token's first character is handed to the bat. It must be
 						// present, or the indexing throws.
-						this.enemies.Add(new Bat(new Point(int.Parse(array[1]), int.Parse(array[2])), array[3][0]));
+						this.enemies.Add(new Bat(new Point(int.Parse(words[1]), int.Parse(words[2])), words[3][0]));
 					}
-					else if (array[0] == "batboss")
+					else if (words[0] == "batboss")
 					{
 						this.bossManager = new BatBossManager();
 						while (!streamReader.EndOfStream)
 						{
-							string[] array4 = streamReader.ReadLine().Split(new char[]
-							{
-								' '
-							});
+							string[] coordinates = streamReader.ReadLine().Split(' ');
 							// Boss bat lines carry a third token whose first character is passed
 							// on, like the bat lines above.
-							BossBat bossBat = new BossBat(new Point(int.Parse(array4[0]), int.Parse(array4[1])), array4[2][0]);
+							BossBat bossBat = new BossBat(new Point(int.Parse(coordinates[0]), int.Parse(coordinates[1])), coordinates[2][0]);
 							this.enemies.Add(bossBat);
 							((BatBossManager)this.bossManager).bossBats.Add(bossBat);
 						}
 					}
-					else if (array[0] == "skeleton")
+					else if (words[0] == "skeleton")
 					{
-						this.enemies.Add(new Skeleton(new Point(int.Parse(array[1]), int.Parse(array[2]))));
+						this.enemies.Add(new Skeleton(new Point(int.Parse(words[1]), int.Parse(words[2]))));
 					}
-					else if (array[0] == "skeletonboss")
+					else if (words[0] == "skeletonboss")
 					{
 						this.bossManager = new SkeletonBossManager();
 						while (!streamReader.EndOfStream)
 						{
-							string[] array5 = streamReader.ReadLine().Split(new char[]
-							{
-								' '
-							});
-							BossSkeletonTotem bossSkeletonTotem = new BossSkeletonTotem(new Point(int.Parse(array5[0]), int.Parse(array5[1])));
+							string[] coordinates = streamReader.ReadLine().Split(' ');
+							BossSkeletonTotem bossSkeletonTotem = new BossSkeletonTotem(new Point(int.Parse(coordinates[0]), int.Parse(coordinates[1])));
 							this.enemies.Add(bossSkeletonTotem);
 							((SkeletonBossManager)this.bossManager).bossSkeletonTotems.Add(bossSkeletonTotem);
 						}
 					}
-					else if (array[0] == "wraith")
+					else if (words[0] == "wraith")
 					{
-						this.enemies.Add(new Wraith(new Point(int.Parse(array[1]), int.Parse(array[2]))));
+						this.enemies.Add(new Wraith(new Point(int.Parse(words[1]), int.Parse(words[2]))));
 					}
-					else if (array[0] == "wraithboss")
+					else if (words[0] == "wraithboss")
 					{
 						this.bossManager = new WraithBossManager();
 						while (!streamReader.EndOfStream)
 						{
-							string[] array6 = streamReader.ReadLine().Split(new char[]
-							{
-								' '
-							});
-							BossWraith bossWraith = new BossWraith(new Point(int.Parse(array6[0]), int.Parse(array6[1])));
+							string[] coordinates = streamReader.ReadLine().Split(' ');
+							BossWraith bossWraith = new BossWraith(new Point(int.Parse(coordinates[0]), int.Parse(coordinates[1])));
 							this.enemies.Add(bossWraith);
 							((WraithBossManager)this.bossManager).bossWraiths.Add(bossWraith);
 						}
 					}
-					else if (array[0] == "heart")
+					else if (words[0] == "heart")
 					{
-						this.enemies.Add(new DarkHeart(new Point(int.Parse(array[1]), int.Parse(array[2]))));
+						this.enemies.Add(new DarkHeart(new Point(int.Parse(words[1]), int.Parse(words[2]))));
 					}
-					else if (array[0] == "heartboss")
+					else if (words[0] == "heartboss")
 					{
 						this.bossManager = new DarkHeartBossManager();
 						// The leader is added before any follower, so it comes first in both
@@ -379,9 +357,9 @@ namespace DarkHeartDungeon
 			this.gameFont = content.Load<SpriteFont>("Interface/GameFont");
 			this.torchTexture = content.Load<Texture2D>("Entities/Torch");
 			this.player.LoadContent(content);
-			foreach (Enemy current in this.enemies)
+			foreach (Enemy enemy in this.enemies)
 			{
-				current.LoadContent(content);
+				enemy.LoadContent(content);
 			}
 			// 480 by 360 is the 16 by 12 grid at 30 pixels. Both targets hold the unscaled shadow
 			// image, and scaleMatrix doubles it on screen.
@@ -434,7 +412,6 @@ namespace DarkHeartDungeon
 		private bool beginEnemyTurn;
 		public override void Update()
 		{
-			bool flag = true;
 			// player.Load runs once after each load or reload, on the first Update.
 			if (!this.loaded)
 			{
@@ -505,14 +482,14 @@ namespace DarkHeartDungeon
 					{
 						// Player.Update returns true once the player's move has finished. Only
 						// then does the turn pass to the enemies.
-						bool flag2 = flag & this.player.Update(this.player, this.enemies, this.tiles);
+						bool playerMoveDone = this.player.Update(this.player, this.enemies, this.tiles);
 						// Queuing the next input late in the animation lets held input carry
 						// straight into the next move.
 						if (this.player.MoveProgress > 0.75f)
 						{
 							this.player.QueueNextMove();
 						}
-						if (flag2)
+						if (playerMoveDone)
 						{
 							this.player.ResetMoveDirection();
 							this.playerTurn = false;
@@ -531,7 +508,7 @@ namespace DarkHeartDungeon
 					}
 					else
 					{
-						bool flag3 = true;
+						bool enemyMovesDone = true;
 						this.player.QueueNextMove();
 						// Skeleton distances are worked out once at the start of each enemy turn,
 						// not on every frame of it.
@@ -546,7 +523,7 @@ namespace DarkHeartDungeon
 						{
 							for (int k = 0; k < this.enemies.Count; k++)
 							{
-								flag3 &= this.enemies[k].Update(this.player, this.enemies, this.tiles);
+								enemyMovesDone &= this.enemies[k].Update(this.player, this.enemies, this.tiles);
 							}
 						}
 						else
@@ -555,7 +532,7 @@ namespace DarkHeartDungeon
 						}
 						// The enemy phase ends only when every enemy reports its move done. Dead
 						// enemies are then removed, backwards so indices stay valid.
-						if (flag3)
+						if (enemyMovesDone)
 						{
 							for (int l = this.enemies.Count - 1; l >= 0; l--)
 							{
@@ -564,9 +541,9 @@ namespace DarkHeartDungeon
 									this.enemies.RemoveAt(l);
 								}
 							}
-							foreach (Enemy current in this.enemies)
+							foreach (Enemy enemy in this.enemies)
 							{
-								current.ResetMoveDirection();
+								enemy.ResetMoveDirection();
 							}
 							this.playerTurn = true;
 						}
@@ -604,66 +581,66 @@ namespace DarkHeartDungeon
 					}
 				}
 			}
-			Task t = Task.Factory.StartNew(delegate
+			Task playerLightTask = Task.Factory.StartNew(delegate
 			{
 				// Light is cast from the tile center, 15 pixels in from the entity's corner, and
 				// swings ±8 with the flicker.
 				this.CastLight(this.player.Position + new Vector2(15f, 15f), (float)this.playerLight + (float)(8.0 * Math.Sin((double)this.lightFlicker)));
 			});
-			Task t2 = Task.Factory.StartNew(delegate
+			Task startLightTask = Task.Factory.StartNew(delegate
 			{
 				// The starting tile glows at most 175, however bright the player is.
 				this.CastLight(this.player.StartingPoint.ToVector2() * 30f + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 175f) + (float)(8.0 * Math.Sin((double)this.lightFlicker)));
 			});
-			List<Task> tasks = new List<Task>();
+			List<Task> spiderLightTasks = new List<Task>();
 			for (int k = 0; k < this.enemies.Count; k++)
 			{
 				if (this.enemies[k] is BossSpider && !((BossSpider)this.enemies[k]).vulnerable)
 				{
 					// The index is copied so that each task's closure keeps its own value.
-					int i2 = k;
-					tasks.Add(Task.Factory.StartNew(delegate
+					int spiderIndex = k;
+					spiderLightTasks.Add(Task.Factory.StartNew(delegate
 					{
-						// The flicker phase is offset by a third of a turn, using k % 3, so
-						// neighbouring lights do not pulse together.
-						this.CastLight(this.enemies[i2].Position + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 170f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + (double)i2 % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
+						// The flicker phase is offset by a third of a turn, using spiderIndex % 3,
+						// so neighbouring lights do not pulse together.
+						this.CastLight(this.enemies[spiderIndex].Position + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 170f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + (double)spiderIndex % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
 					}));
 				}
 			}
-			List<Task> tasks2 = new List<Task>();
+			List<Task> torchLightTasks = new List<Task>();
 			for (int l = 0; l < this.torches.Count; l++)
 			{
-				int i3 = l;
-				tasks2.Add(Task.Factory.StartNew(delegate
+				int torchIndex = l;
+				torchLightTasks.Add(Task.Factory.StartNew(delegate
 				{
 					// Torches cap at 295. Their phase offset uses (index + 1) % 3, which keeps
 					// them out of step with the spider lights.
-					this.CastLight(this.torches[i3].ToVector2() * 30f + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 295f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + ((double)i3 + 1.0) % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
+					this.CastLight(this.torches[torchIndex].ToVector2() * 30f + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 295f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + ((double)torchIndex + 1.0) % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
 				}));
 			}
-			t.Wait();
-			t2.Wait();
-			for (int m = 0; m < tasks.Count; m++)
+			playerLightTask.Wait();
+			startLightTask.Wait();
+			for (int m = 0; m < spiderLightTasks.Count; m++)
 			{
-				tasks[m].Wait();
+				spiderLightTasks[m].Wait();
 			}
-			for (int n = 0; n < tasks2.Count; n++)
+			for (int n = 0; n < torchLightTasks.Count; n++)
 			{
-				tasks2[n].Wait();
+				torchLightTasks[n].Wait();
 			}
 			// With more than 8 enemies, the extra increment skips every other enemy, so only
 			// enemies at even indices can darken.
-			for (int num = 0; num < this.enemies.Count; num++)
+			for (int i = 0; i < this.enemies.Count; i++)
 			{
-				if (this.enemies[num] is DarkHeart)
+				if (this.enemies[i] is DarkHeart)
 				{
 					// A dark heart's darkening is reduced by 80 while the player has double
 					// damage.
-					this.Darken(this.enemies[num].Position + new Vector2(15f, 15f), ((DarkHeart)this.enemies[num]).DarkeningAmount - ((this.player.DoubleDamageDuration > 0) ? 80 : 0));
+					this.Darken(this.enemies[i].Position + new Vector2(15f, 15f), ((DarkHeart)this.enemies[i]).DarkeningAmount - ((this.player.DoubleDamageDuration > 0) ? 80 : 0));
 				}
 				if (this.enemies.Count > 8)
 				{
-					num++;
+					i++;
 				}
 			}
 		}
@@ -676,10 +653,10 @@ namespace DarkHeartDungeon
 		{
 			for (int i = 0; i < 64 * this.raycastLevel; i++)
 			{
-				Vector2 vector = new Vector2(0f, (float)((double)18f / (float)this.raycastLevel));
-				Matrix matrix = Matrix.CreateRotationZ(3.14159274f * ((float)(i * 2) / 64f / (float)this.raycastLevel));
-				vector = Vector2.Transform(vector, matrix);
-				this.CastLight(center, vector, strength);
+				Vector2 step = new Vector2(0f, (float)((double)18f / (float)this.raycastLevel));
+				Matrix rotation = Matrix.CreateRotationZ(3.14159274f * ((float)(i * 2) / 64f / (float)this.raycastLevel));
+				step = Vector2.Transform(step, rotation);
+				this.CastLight(center, step, strength);
 			}
 		}
 		/// <summary>
@@ -694,36 +671,36 @@ namespace DarkHeartDungeon
 			{
 				return;
 			}
-			int num = (int)(center.X / 30f * (float)this.raycastLevel);
-			int num2 = (int)(center.Y / 30f * (float)this.raycastLevel);
+			int cellX = (int)(center.X / 30f * (float)this.raycastLevel);
+			int cellY = (int)(center.Y / 30f * (float)this.raycastLevel);
 			// Each cell keeps the brightest ray that reaches it, so overlapping sources do not add
 			// together. Sources are cast in parallel, so the check and the write are one step.
 			lock (this.light)
 			{
-				if ((float)this.light[num, num2] < strength)
+				if ((float)this.light[cellX, cellY] < strength)
 				{
-					this.light[num, num2] = (int)strength;
+					this.light[cellX, cellY] = (int)strength;
 				}
 			}
-			Vector2 vector = center + direction;
+			Vector2 next = center + direction;
 			// This is the bounds check for the next step, done before the tiles lookup, because
 			// that lookup would throw outside the 16 by 12 grid.
-			if (vector.X < 0f || vector.Y < 0f || (float)((int)(vector.X / 30f)) * (float)this.raycastLevel > (float)(16 * this.raycastLevel - 1) || (float)((int)(vector.Y / 30f)) * (float)this.raycastLevel > (float)(12 * this.raycastLevel - 1))
+			if (next.X < 0f || next.Y < 0f || (float)((int)(next.X / 30f)) * (float)this.raycastLevel > (float)(16 * this.raycastLevel - 1) || (float)((int)(next.Y / 30f)) * (float)this.raycastLevel > (float)(12 * this.raycastLevel - 1))
 			{
 				return;
 			}
-			int num3 = this.tiles[(int)(vector.X / 30f), (int)(vector.Y / 30f)];
-			if (num3 < 2 || num3 == 6)
+			int tile = this.tiles[(int)(next.X / 30f), (int)(next.Y / 30f)];
+			if (tile < 2 || tile == 6)
 			{
-				this.CastLight(vector, direction, strength - 65f / (float)this.raycastLevel);
+				this.CastLight(next, direction, strength - 65f / (float)this.raycastLevel);
 				return;
 			}
-			if (num3 != 5 && num3 != 4)
+			if (tile != 5 && tile != 4)
 			{
-				this.CastLight(vector, direction, strength - 210f / (float)this.raycastLevel);
+				this.CastLight(next, direction, strength - 210f / (float)this.raycastLevel);
 				return;
 			}
-			this.CastLight(vector, direction, strength - 105f / (float)this.raycastLevel);
+			this.CastLight(next, direction, strength - 105f / (float)this.raycastLevel);
 		}
 		/// <summary>
 		/// Removes light in a cone that falls by 110 per tile of distance. For example, strength
@@ -735,10 +712,10 @@ namespace DarkHeartDungeon
 			{
 				for (int j = 0; j < 12 * this.raycastLevel; j++)
 				{
-					int num = (int)((float)strength - (center / 30f * (float)this.raycastLevel - new Vector2((float)i, (float)j)).Length() / (float)this.raycastLevel * 110f);
-					if (num > 0)
+					int amount = (int)((float)strength - (center / 30f * (float)this.raycastLevel - new Vector2((float)i, (float)j)).Length() / (float)this.raycastLevel * 110f);
+					if (amount > 0)
 					{
-						this.light[i, j] -= num;
+						this.light[i, j] -= amount;
 						if (this.light[i, j] < 0)
 						{
 							this.light[i, j] = 0;
@@ -792,8 +769,8 @@ namespace DarkHeartDungeon
 					// Light above 140 adds an orange tint. Alpha falls with the square of
 					// light/255. For example, light 128 gives alpha 192, and light 255 or more
 					// gives 0, fully lit.
-					float num = (float)Math.Max(this.light[i, j] - 140, 0) / 255f;
-					spriteBatch.Draw(this.shadowTexture, new Rectangle(i * 30 / this.raycastLevel, j * 30 / this.raycastLevel, 30 / this.raycastLevel, 30 / this.raycastLevel), new Color((int)(230f * num), (int)(160f * num), 0, Math.Min(255 - (int)(Math.Pow((double)((float)this.light[i, j] / 255f), 2.0) * 255.0), 255)));
+					float tint = (float)Math.Max(this.light[i, j] - 140, 0) / 255f;
+					spriteBatch.Draw(this.shadowTexture, new Rectangle(i * 30 / this.raycastLevel, j * 30 / this.raycastLevel, 30 / this.raycastLevel, 30 / this.raycastLevel), new Color((int)(230f * tint), (int)(160f * tint), 0, Math.Min(255 - (int)(Math.Pow((double)((float)this.light[i, j] / 255f), 2.0) * 255.0), 255)));
 				}
 			}
 			spriteBatch.End();
@@ -808,9 +785,9 @@ namespace DarkHeartDungeon
 			BasicFloor.graphicsDevice.SetRenderTarget(ScreenRenderTarget2D.Get());
 			// Entity frames are rendered first, while no Begin block is open.
 			this.player.DrawFrame(spriteBatch);
-			foreach (Enemy current in this.enemies)
+			foreach (Enemy enemy in this.enemies)
 			{
-				current.DrawFrame(spriteBatch);
+				enemy.DrawFrame(spriteBatch);
 			}
 			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null, null, this.scaleMatrix);
 			for (int k = 0; k < 16; k++)
@@ -843,25 +820,25 @@ namespace DarkHeartDungeon
 			// top.
 			for (int m = 0; m < 12; m++)
 			{
-				foreach (Point current2 in this.torches)
+				foreach (Point torch in this.torches)
 				{
-					if (current2.Y == m - 1)
+					if (torch.Y == m - 1)
 					{
-						spriteBatch.Draw(this.torchTexture, new Rectangle(current2.X * 30, current2.Y * 30, 30, 30), new Rectangle(0, 30 * (this.torchAnimation / 5), 30, 30), Color.White);
+						spriteBatch.Draw(this.torchTexture, new Rectangle(torch.X * 30, torch.Y * 30, 30, 30), new Rectangle(0, 30 * (this.torchAnimation / 5), 30, 30), Color.White);
 					}
 				}
-				foreach (Enemy current3 in this.enemies)
+				foreach (Enemy enemy in this.enemies)
 				{
-					if (current3.DrawDepth == m - 1 && current3.Health == 0)
+					if (enemy.DrawDepth == m - 1 && enemy.Health == 0)
 					{
-						current3.Draw(spriteBatch);
+						enemy.Draw(spriteBatch);
 					}
 				}
-				foreach (Enemy current4 in this.enemies)
+				foreach (Enemy enemy in this.enemies)
 				{
-					if (current4.DrawDepth == m - 1 && current4.Health > 0)
+					if (enemy.DrawDepth == m - 1 && enemy.Health > 0)
 					{
-						current4.Draw(spriteBatch);
+						enemy.Draw(spriteBatch);
 					}
 				}
 				if (this.player.DrawDepth == m - 1)
@@ -941,10 +918,10 @@ namespace DarkHeartDungeon
 					// An edge strip is drawn on the row above wherever a tile from set 1, 2, 3 or
 					// 7 sits below a tile outside that set. Side strips mark the same change
 					// between horizontal neighbours.
-					int num2 = m - 1;
-					if (num2 > 0 && num2 < 11 && (this.tiles[n, num2 + 1] == 1 || this.tiles[n, num2 + 1] == 2 || this.tiles[n, num2 + 1] == 3 || this.tiles[n, num2 + 1] == 7) && this.tiles[n, num2] != 1 && this.tiles[n, num2] != 2 && this.tiles[n, num2] != 3 && this.tiles[n, num2] != 7)
+					int rowAbove = m - 1;
+					if (rowAbove > 0 && rowAbove < 11 && (this.tiles[n, rowAbove + 1] == 1 || this.tiles[n, rowAbove + 1] == 2 || this.tiles[n, rowAbove + 1] == 3 || this.tiles[n, rowAbove + 1] == 7) && this.tiles[n, rowAbove] != 1 && this.tiles[n, rowAbove] != 2 && this.tiles[n, rowAbove] != 3 && this.tiles[n, rowAbove] != 7)
 					{
-						spriteBatch.Draw(this.tileset, new Rectangle(n * 30, num2 * 30, 30, 30), new Rectangle(60, 30, 30, 30), Color.White);
+						spriteBatch.Draw(this.tileset, new Rectangle(n * 30, rowAbove * 30, 30, 30), new Rectangle(60, 30, 30, 30), Color.White);
 					}
 					if (n < 15 && (this.tiles[n + 1, m] == 1 || this.tiles[n + 1, m] == 2 || this.tiles[n + 1, m] == 3 || this.tiles[n + 1, m] == 7) && this.tiles[n, m] != 1 && this.tiles[n, m] != 2 && this.tiles[n, m] != 3 && this.tiles[n, m] != 7)
 					{
@@ -962,9 +939,9 @@ namespace DarkHeartDungeon
 			spriteBatch.Draw(this.intermediary, Vector2.Zero, Color.White);
 			spriteBatch.End();
 			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null, null, this.scaleMatrix);
-			foreach (Enemy current5 in this.enemies)
+			foreach (Enemy enemy in this.enemies)
 			{
-				current5.DrawOver(spriteBatch);
+				enemy.DrawOver(spriteBatch);
 			}
 			this.player.DrawInterface(spriteBatch);
 			spriteBatch.End();
