@@ -403,9 +403,9 @@ namespace DarkHeartDungeon
 			// The flicker phase moves 0.36 rad per frame and wraps at 2π, giving a period of about
 			// 17.5 frames.
 			this.lightFlicker += 0.36f;
-			if (this.lightFlicker > 6.2831853071795862)
+			if (this.lightFlicker > Math.PI * 2)
 			{
-				this.lightFlicker -= 6.28318548f;
+				this.lightFlicker -= MathHelper.TwoPi;
 			}
 			this.ManageLight();
 		}
@@ -435,9 +435,9 @@ namespace DarkHeartDungeon
 				this.playerLight -= 2;
 			}
 			this.lightFlicker += 0.36f;
-			if (this.lightFlicker > 6.2831853071795862)
+			if (this.lightFlicker > Math.PI * 2)
 			{
-				this.lightFlicker -= 6.28318548f;
+				this.lightFlicker -= MathHelper.TwoPi;
 			}
 			// The torch is recorded at OldPosition, the tile the player left.
 			if (this.player.DroppedTorch)
@@ -585,12 +585,12 @@ namespace DarkHeartDungeon
 			{
 				// Light is cast from the tile center, 15 pixels in from the entity's corner, and
 				// swings ±8 with the flicker.
-				this.CastLight(this.player.Position + new Vector2(15f, 15f), (float)this.playerLight + (float)(8.0 * Math.Sin((double)this.lightFlicker)));
+				this.CastLight(this.player.Position + new Vector2(15f, 15f), this.playerLight + (float)(8.0 * Math.Sin(this.lightFlicker)));
 			});
 			Task startLightTask = Task.Factory.StartNew(delegate
 			{
 				// The starting tile glows at most 175, however bright the player is.
-				this.CastLight(this.player.StartingPoint.ToVector2() * 30f + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 175f) + (float)(8.0 * Math.Sin((double)this.lightFlicker)));
+				this.CastLight(this.player.StartingPoint.ToVector2() * 30f + new Vector2(15f, 15f), Math.Min(this.playerLight, 175f) + (float)(8.0 * Math.Sin(this.lightFlicker)));
 			});
 			List<Task> spiderLightTasks = new List<Task>();
 			for (int k = 0; k < this.enemies.Count; k++)
@@ -603,7 +603,7 @@ namespace DarkHeartDungeon
 					{
 						// The flicker phase is offset by a third of a turn, using spiderIndex % 3,
 						// so neighbouring lights do not pulse together.
-						this.CastLight(this.enemies[spiderIndex].Position + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 170f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + (double)spiderIndex % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
+						this.CastLight(this.enemies[spiderIndex].Position + new Vector2(15f, 15f), Math.Min(this.playerLight, 170f) + (float)(8.0 * Math.Sin(this.lightFlicker + spiderIndex % 3.0 * Math.PI * 2.0 / 3.0)));
 					}));
 				}
 			}
@@ -615,7 +615,7 @@ namespace DarkHeartDungeon
 				{
 					// Torches cap at 295. Their phase offset uses (index + 1) % 3, which keeps
 					// them out of step with the spider lights.
-					this.CastLight(this.torches[torchIndex].ToVector2() * 30f + new Vector2(15f, 15f), Math.Min((float)this.playerLight, 295f) + (float)(8.0 * Math.Sin((double)this.lightFlicker + ((double)torchIndex + 1.0) % 3.0 * 3.1415926535897931 * 2.0 / 3.0)));
+					this.CastLight(this.torches[torchIndex].ToVector2() * 30f + new Vector2(15f, 15f), Math.Min(this.playerLight, 295f) + (float)(8.0 * Math.Sin(this.lightFlicker + (torchIndex + 1.0) % 3.0 * Math.PI * 2.0 / 3.0)));
 				}));
 			}
 			playerLightTask.Wait();
@@ -653,8 +653,8 @@ namespace DarkHeartDungeon
 		{
 			for (int i = 0; i < 64 * this.raycastLevel; i++)
 			{
-				Vector2 step = new Vector2(0f, (float)((double)18f / (float)this.raycastLevel));
-				Matrix rotation = Matrix.CreateRotationZ(3.14159274f * ((float)(i * 2) / 64f / (float)this.raycastLevel));
+				Vector2 step = new Vector2(0f, 18f / this.raycastLevel);
+				Matrix rotation = Matrix.CreateRotationZ(MathHelper.Pi * (i * 2 / 64f / this.raycastLevel));
 				step = Vector2.Transform(step, rotation);
 				this.CastLight(center, step, strength);
 			}
@@ -671,13 +671,13 @@ namespace DarkHeartDungeon
 			{
 				return;
 			}
-			int cellX = (int)(center.X / 30f * (float)this.raycastLevel);
-			int cellY = (int)(center.Y / 30f * (float)this.raycastLevel);
+			int cellX = (int)(center.X / 30f * this.raycastLevel);
+			int cellY = (int)(center.Y / 30f * this.raycastLevel);
 			// Each cell keeps the brightest ray that reaches it, so overlapping sources do not add
 			// together. Sources are cast in parallel, so the check and the write are one step.
 			lock (this.light)
 			{
-				if ((float)this.light[cellX, cellY] < strength)
+				if (this.light[cellX, cellY] < strength)
 				{
 					this.light[cellX, cellY] = (int)strength;
 				}
@@ -685,22 +685,22 @@ namespace DarkHeartDungeon
 			Vector2 next = center + direction;
 			// This is the bounds check for the next step, done before the tiles lookup, because
 			// that lookup would throw outside the 16 by 12 grid.
-			if (next.X < 0f || next.Y < 0f || (float)((int)(next.X / 30f)) * (float)this.raycastLevel > (float)(16 * this.raycastLevel - 1) || (float)((int)(next.Y / 30f)) * (float)this.raycastLevel > (float)(12 * this.raycastLevel - 1))
+			if (next.X < 0f || next.Y < 0f || (int)(next.X / 30f) * this.raycastLevel > 16 * this.raycastLevel - 1 || (int)(next.Y / 30f) * this.raycastLevel > 12 * this.raycastLevel - 1)
 			{
 				return;
 			}
 			int tile = this.tiles[(int)(next.X / 30f), (int)(next.Y / 30f)];
 			if (tile < 2 || tile == 6)
 			{
-				this.CastLight(next, direction, strength - 65f / (float)this.raycastLevel);
+				this.CastLight(next, direction, strength - 65f / this.raycastLevel);
 				return;
 			}
 			if (tile != 5 && tile != 4)
 			{
-				this.CastLight(next, direction, strength - 210f / (float)this.raycastLevel);
+				this.CastLight(next, direction, strength - 210f / this.raycastLevel);
 				return;
 			}
-			this.CastLight(next, direction, strength - 105f / (float)this.raycastLevel);
+			this.CastLight(next, direction, strength - 105f / this.raycastLevel);
 		}
 		/// <summary>
 		/// Removes light in a cone that falls by 110 per tile of distance. For example, strength
@@ -712,7 +712,7 @@ namespace DarkHeartDungeon
 			{
 				for (int j = 0; j < 12 * this.raycastLevel; j++)
 				{
-					int amount = (int)((float)strength - (center / 30f * (float)this.raycastLevel - new Vector2((float)i, (float)j)).Length() / (float)this.raycastLevel * 110f);
+					int amount = (int)(strength - (center / 30f * this.raycastLevel - new Vector2(i, j)).Length() / this.raycastLevel * 110f);
 					if (amount > 0)
 					{
 						this.light[i, j] -= amount;
@@ -769,8 +769,8 @@ namespace DarkHeartDungeon
 					// Light above 140 adds an orange tint. Alpha falls with the square of
 					// light/255. For example, light 128 gives alpha 192, and light 255 or more
 					// gives 0, fully lit.
-					float tint = (float)Math.Max(this.light[i, j] - 140, 0) / 255f;
-					spriteBatch.Draw(this.shadowTexture, new Rectangle(i * 30 / this.raycastLevel, j * 30 / this.raycastLevel, 30 / this.raycastLevel, 30 / this.raycastLevel), new Color((int)(230f * tint), (int)(160f * tint), 0, Math.Min(255 - (int)(Math.Pow((double)((float)this.light[i, j] / 255f), 2.0) * 255.0), 255)));
+					float tint = Math.Max(this.light[i, j] - 140, 0) / 255f;
+					spriteBatch.Draw(this.shadowTexture, new Rectangle(i * 30 / this.raycastLevel, j * 30 / this.raycastLevel, 30 / this.raycastLevel, 30 / this.raycastLevel), new Color((int)(230f * tint), (int)(160f * tint), 0, Math.Min(255 - (int)(Math.Pow(this.light[i, j] / 255f, 2.0) * 255.0), 255)));
 				}
 			}
 			spriteBatch.End();
@@ -953,7 +953,7 @@ namespace DarkHeartDungeon
 		{
 			// The title slides in as it fades. It starts at x = 63 when alpha is 0 and settles at
 			// x = 12 when alpha is 255.
-			spriteBatch.DrawString(this.gameFont, this.title, new Vector2((float)(12 + (255 - alpha) / 5), 12f), new Color(255, 255, 255, alpha));
+			spriteBatch.DrawString(this.gameFont, this.title, new Vector2(12 + (255 - alpha) / 5, 12f), new Color(255, 255, 255, alpha));
 		}
 	}
 }
