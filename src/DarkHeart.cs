@@ -48,15 +48,15 @@ namespace DarkHeartDungeon
 
         public override void NameMe()
         {
-            String[] list = new String[0];
+            String[] profiles = new String[0];
 
             using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Hearts/ProfileList.txt")))
             {
-                list = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                profiles = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             }
 
-            int num = Entity.random.Next(list.Length);
-            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Hearts/" + list[num] + ".txt")))
+            int index = Entity.random.Next(profiles.Length);
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Hearts/" + profiles[index] + ".txt")))
             {
                 name = sr.ReadLine();
                 description = sr.ReadLine();
@@ -133,7 +133,7 @@ namespace DarkHeartDungeon
                 DisplayHealth = 40;
                 Health = 1;
                 //Teleport to a random spot
-                List<Point> list = new List<Point>();
+                List<Point> freeTiles = new List<Point>();
                 // Scans a fixed 16x12 tile grid; tiles with value 0 are counted as free.
                 for (int x = 0; x < 16; x++)
                 {
@@ -141,35 +141,36 @@ namespace DarkHeartDungeon
                     {
                         if (tiles[x, y] == 0)
                         {
-                            list.Add(new Point(x, y));
+                            freeTiles.Add(new Point(x, y));
                         }
                     }
                 }
                 // Iterates backwards so RemoveAt does not shift entries not yet visited. Tiles
                 // within distance 5 of the player are dropped only while more than 4 candidates
                 // remain, so the list is not emptied by distance alone.
-                for (int k = list.Count - 1; k >= 0; k--)
+                for (int k = freeTiles.Count - 1; k >= 0; k--)
                 {
-                    if ((list[k].ToVector2() - player.NewPosition.ToVector2()).Length() < 5 && list.Count > 4)
+                    if ((freeTiles[k].ToVector2() - player.NewPosition.ToVector2()).Length() < 5 && freeTiles.Count > 4)
                     {
-                        list.RemoveAt(k);
+                        freeTiles.RemoveAt(k);
                         continue;
                     }
                     for (int m = 0; m < enemies.Count; m++)
                     {
                         // Tiles held by other enemies are excluded; this heart's own tile stays a
                         // valid choice.
-                        if (list[k] == enemies[m].OldPosition && enemies[m] != this)
+                        if (freeTiles[k] == enemies[m].OldPosition && enemies[m] != this)
                         {
-                            list.RemoveAt(k);
+                            freeTiles.RemoveAt(k);
                             break;
                         }
                     }
                 }
-                // Random.Next(0) returns 0, so an empty candidate list would make list[0] throw.
-                int num = Entity.random.Next(list.Count);
-                NewPosition = list[num];
-                OldPosition = list[num];
+                // Random.Next(0) returns 0, so an empty candidate list would make freeTiles[0]
+                // throw.
+                int index = Entity.random.Next(freeTiles.Count);
+                NewPosition = freeTiles[index];
+                OldPosition = freeTiles[index];
                 // Setting both positions and Still makes the move instant, with no in-between
                 // travel.
                 moveDirection = MoveDirection.Still;

@@ -940,10 +940,10 @@ namespace DarkHeartDungeon
 			randomSet.Add(new Point(11,9));
 
 			for (int i = 0; i < maxSpiders; i++) {
-				int unionHappened = random.Next(randomSet.Count);
-				BossSpider e = new BossSpider(randomSet[unionHappened]);
+				int spawnIndex = random.Next(randomSet.Count);
+				BossSpider e = new BossSpider(randomSet[spawnIndex]);
 				// Removing the picked point keeps two spiders from sharing a cell.
-				randomSet.RemoveAt(unionHappened);
+				randomSet.RemoveAt(spawnIndex);
 				enemies.Add (e);
 				((SpiderBossManager)bossManager).bossSpiders.Add (e);
 			}

@@ -22,7 +22,7 @@ namespace DarkHeartDungeon
         private static int soundVolume = 10;
         private static bool showTileGrid = false;
         private static bool fullscreen = false;
-        private static bool fullsceenChanged = false;
+        private static bool fullscreenChanged = false;
         private static bool runInBackground = true;
         
         private const string settingsDirectory = "Settings";
@@ -70,7 +70,7 @@ namespace DarkHeartDungeon
             get{return fullscreen;}
             // The changed flag is set only when the value differs, and GameMain reads it to
             // reapply the display mode.
-            set{fullsceenChanged = !(value == fullscreen); fullscreen = value;}
+            set{fullscreenChanged = !(value == fullscreen); fullscreen = value;}
         }
         
         public static bool FullscreenChanged
@@ -78,8 +78,8 @@ namespace DarkHeartDungeon
             get
             {
                 // Reading this property clears the flag, so only one caller sees each change.
-                bool var = fullsceenChanged; fullsceenChanged = false;
-                return var;
+                bool changed = fullscreenChanged; fullscreenChanged = false;
+                return changed;
             }
         }
         

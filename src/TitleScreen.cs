@@ -171,7 +171,7 @@ namespace DarkHeartDungeon
 
     private void DoNothing() { }
 
-    int b_frame;
+    int backgroundFrame;
 
     bool needToWait = false;
 
@@ -218,9 +218,9 @@ namespace DarkHeartDungeon
         lightRayDeltas[i] += (float)(random.NextDouble() * Math.PI / 3000 - 0.0005235987755982988 - (lightRays[i] - 0.4487989505128276) * Math.Abs(lightRays[i] - 0.39269908169872414) / 1100d);
       }
 
-      // At levels 0 and 1 the fade and cast run every other frame, with b_frame alternating; at
-      // level 2 b_frame stays 0 and they run every frame.
-      if (b_frame == 0)
+      // At levels 0 and 1 the fade and cast run every other frame, with backgroundFrame
+      // alternating; at level 2 backgroundFrame stays 0 and they run every frame.
+      if (backgroundFrame == 0)
       {
         for (int i = 0; i < lightWidth * lightHeight; i++)
           backgroundValues[i] = (int)(backgroundValues[i] * 0.95f);
@@ -246,10 +246,10 @@ namespace DarkHeartDungeon
           needToWait = true;
         }
 
-        if (SettingsData.RayCastLevel < 2) b_frame = 1;
+        if (SettingsData.RayCastLevel < 2) backgroundFrame = 1;
       }
-      else if (b_frame == 1)
-        b_frame = 0;
+      else if (backgroundFrame == 1)
+        backgroundFrame = 0;
     }
 
     void LightRayCast(int from, int to, byte lightIncrement)
@@ -549,10 +549,10 @@ namespace DarkHeartDungeon
       spriteBatch.End();
 
       // Only rebuild and upload the texture on frames where new light was cast.
-      if (SettingsData.RayCastLevel == 2 || b_frame == 1)
+      if (SettingsData.RayCastLevel == 2 || backgroundFrame == 1)
         SetUpBackgroundData();
 
-      if (SettingsData.RayCastLevel == 2 || b_frame == 1)
+      if (SettingsData.RayCastLevel == 2 || backgroundFrame == 1)
         backgroundLight.SetData(backgroundData);
 
       graphicsDevice.SetRenderTarget(intermediary);

@@ -25,15 +25,15 @@ namespace DarkHeartDungeon
 
         public override void NameMe()
         {
-            String[] list = new String[0];
+            String[] profiles = new String[0];
 
             using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Wraiths/ProfileList.txt")))
             {
-                list = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                profiles = sr.ReadToEnd().Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             }
 
-            int num = Entity.random.Next(list.Length);
-            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Wraiths/" + list[num] + ".txt")))
+            int index = Entity.random.Next(profiles.Length);
+            using (StreamReader sr = new StreamReader(TitleContainer.OpenStream("Profiles/Wraiths/" + profiles[index] + ".txt")))
             {
                 name = sr.ReadLine();
                 description = sr.ReadLine();
