@@ -181,7 +181,7 @@ namespace DarkHeartDungeon
             }
             // One beat lasts 1.5π radians of phase, about 43 frames at 0.11 per frame; the phase
             // then resets to 0, which Heartbeat maps to no glow.
-            if (heartbeat > 1.5f * (double)Math.PI)
+            if (heartbeat > 1.5f * Math.PI)
             {
                 heartbeat = 0.0;
                 heartHasBeat = true;
@@ -384,7 +384,7 @@ namespace DarkHeartDungeon
             {
                 heartbeat += 0.11;
             }
-            if (heartbeat > 1.5f * (double)Math.PI)
+            if (heartbeat > 1.5f * Math.PI)
             {
                 heartbeat = 0.0;
                 heartHasBeat = true;

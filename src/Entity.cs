@@ -286,7 +286,6 @@ namespace DarkHeartDungeon
         protected RenderTarget2D frame;
 
         //Shell effect
-        private static Effect _shellEffect;
         protected static Effect shellEffect;
         /// <summary>
         /// Uniform scale of 2, matching the doubled screen coordinates used for mouse hit-testing.
@@ -306,9 +305,8 @@ namespace DarkHeartDungeon
             _barTexture = content.Load<Texture2D>("Interface/Bar");
             shellTexture = content.Load<Texture2D>("Entities/Shell");
             outlineEffect = content.Load<Effect>("characteroutline");
-            _shellEffect = content.Load<Effect>("shelleffect");
-            _shellEffect.Parameters["shellTexture"].SetValue(shellTexture);
-            shellEffect = _shellEffect;
+            shellEffect = content.Load<Effect>("shelleffect");
+            shellEffect.Parameters["shellTexture"].SetValue(shellTexture);
             graphicsDevice = currentGraphicsDevice;
         }
 

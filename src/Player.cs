@@ -826,7 +826,7 @@ namespace DarkHeartDungeon
             {
 	            // The health bar is drawn only in the normal branch. The shell branch draws the
 	            // frame between applying its pass and turning it off.
-	            spriteBatch.Draw((Texture2D)frame, Position, Color.White);
+	            spriteBatch.Draw(frame, Position, Color.White);
 
                 DrawHealthBar(spriteBatch);
             }
@@ -834,7 +834,7 @@ namespace DarkHeartDungeon
             {
                 shellEffect.Parameters["shellAnimation"].SetValue(shellAnimation);
                 shellEffect.Techniques[0].Passes[0].Apply();
-                spriteBatch.Draw((Texture2D)frame, Position, Color.White);
+                spriteBatch.Draw(frame, Position, Color.White);
                 shellEffect.Techniques[0].Passes["Off"].Apply();
             }
 
@@ -870,7 +870,7 @@ namespace DarkHeartDungeon
             {
                 // The shattering heart is drawn in the slot just past the remaining hearts. Its
                 // alpha follows the square root of heartShatter / 2, from 255 down toward 0.
-                spriteBatch.Draw(interfaceHeart, new Rectangle(507 + Health * 33, 11, 34, 32), new Rectangle(34 * (int)(heartShatter + 0.1f), 0, 34, 32), invulnerable ? new Color(0, 0, 255) : new Color(255, 255, 255, (int)(255 * (double)Math.Pow(heartShatter / 2.0f, 0.5f))));
+                spriteBatch.Draw(interfaceHeart, new Rectangle(507 + Health * 33, 11, 34, 32), new Rectangle(34 * (int)(heartShatter + 0.1f), 0, 34, 32), invulnerable ? new Color(0, 0, 255) : new Color(255, 255, 255, (int)(255 * Math.Pow(heartShatter / 2.0f, 0.5f))));
                 heartShatter -= 0.1f;
             }
             else

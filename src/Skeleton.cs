@@ -306,7 +306,7 @@ static float distanceToPlayer = 1;
         {
             if (ShowHealthBar)
             {
-                spriteBatch.Draw((Texture2D)frame, Position, Color.White);
+                spriteBatch.Draw(frame, Position, Color.White);
                 DrawHealthBar(spriteBatch);
             }
             else
@@ -315,7 +315,7 @@ static float distanceToPlayer = 1;
                 // the same batch are not affected.
                 shellEffect.Parameters["shellAnimation"].SetValue(shellAnimation);
                 shellEffect.Techniques[0].Passes[0].Apply();
-                spriteBatch.Draw((Texture2D)frame, Position, Color.White);
+                spriteBatch.Draw(frame, Position, Color.White);
                 shellEffect.Techniques[0].Passes["Off"].Apply();
             }
         }

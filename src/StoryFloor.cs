@@ -192,8 +192,7 @@ namespace DarkHeartDungeon
 
         Vector2 GetLineLength(int line, int letters)
         {
-            string amount = story[line].Substring(0, letters);
-            return storyFont.MeasureString(amount);
+            return storyFont.MeasureString(story[line].Substring(0, letters));
         }
 
         public override void Draw(SpriteBatch spriteBatch, int fadeIn)

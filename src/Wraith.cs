@@ -173,9 +173,7 @@ namespace DarkHeartDungeon
 
         public override bool Update(Player player, List<Enemy> enemies, int[,] tiles)
         {
-            bool toReturn = false;
-            toReturn = base.Update(player, enemies, tiles);
-            return toReturn;
+            return base.Update(player, enemies, tiles);
         }
 
         public override void DrawFrame(SpriteBatch spriteBatch)
