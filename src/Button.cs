@@ -195,7 +195,7 @@ namespace DarkHeartDungeon
                     onClick();
                     clickAnimation = 240;
                 }
-                else if (mouseOver < 110)
+                else if (mouseOver < maxValueChange)
                 {
                     if (mouseOver == 0)
                         AudioManager.MouseOver();
@@ -216,7 +216,7 @@ namespace DarkHeartDungeon
                     // there.
                     return;
                 }
-                else if (mouseOver2 < 110)
+                else if (mouseOver2 < maxValueChange)
                 {
                     if (mouseOver2 == 0)
                         AudioManager.MouseOver();
@@ -322,7 +322,7 @@ namespace DarkHeartDungeon
                     onClick();
                     clickAnimation = 240;
                 }
-                else if (mouseOver < 110)
+                else if (mouseOver < maxValueChange)
                 {
                     if (mouseOver == 0)
                         AudioManager.MouseOver();
@@ -341,7 +341,7 @@ namespace DarkHeartDungeon
                     clickAnimation2 = 240;
                     return;
                 }
-                else if (mouseOver2 < 110)
+                else if (mouseOver2 < maxValueChange)
                 {
                     if (mouseOver2 == 0)
                         AudioManager.MouseOver();

@@ -100,9 +100,9 @@ namespace DarkHeartDungeon
             get
             {
                 // The two weights EaseFunction(1-p) and EaseFunction(p) always add up to 1,
-                // because the curve is symmetric. 30 is the tile size in pixels, so tile (2,3)
+                // because the curve is symmetric. At a tileSize of 30 pixels, tile (2,3)
                 // halfway to (3,3) is drawn at (75,90).
-                return ((OldPosition.ToVector2() * EaseFunction(1 - MoveProgress)) + (NewPosition.ToVector2() * EaseFunction(MoveProgress))) * 30;
+                return ((OldPosition.ToVector2() * EaseFunction(1 - MoveProgress)) + (NewPosition.ToVector2() * EaseFunction(MoveProgress))) * tileSize;
             }
         }
 

@@ -852,7 +852,7 @@ namespace DarkHeartDungeon
                 {
                     // Tiles are 30 pixels, so the 15-pixel icon sits 8 pixels in from the tile's
                     // left edge and 3 pixels down at the start.
-                    spriteBatch.Draw(miniItemTexture, new Rectangle(lootLocation.X * 30 + 8, lootLocation.Y * 30 + 3 + (lootPickUpProgress - 255) / 15, 15, 15), new Rectangle(lootPickedUp * 15, 0, 15, 15), new Color(255, 255, 255, lootPickUpProgress));
+                    spriteBatch.Draw(miniItemTexture, new Rectangle(lootLocation.X * tileSize + 8, lootLocation.Y * tileSize + 3 + (lootPickUpProgress - 255) / 15, 15, 15), new Rectangle(lootPickedUp * 15, 0, 15, 15), new Color(255, 255, 255, lootPickUpProgress));
                 }
             }
 	    }

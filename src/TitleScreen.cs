@@ -215,7 +215,7 @@ namespace DarkHeartDungeon
         
         // Random jitter centred on zero plus a restoring term that grows with the distance of the
         // angle from roughly pi/7, keeping the rays swaying around a resting direction.
-        lightRayDeltas[i] += (float)(random.NextDouble() * Math.PI / 3000 - 0.0005235987755982988 - (lightRays[i] - 0.4487989505128276) * Math.Abs(lightRays[i] - 0.39269908169872414) / 1100d);
+        lightRayDeltas[i] += (float)(random.NextDouble() * Math.PI / 3000 - Math.PI / 6000 - (lightRays[i] - Math.PI / 7) * Math.Abs(lightRays[i] - Math.PI / 8) / 1100d);
       }
 
       // At levels 0 and 1 the fade and cast run every other frame, with backgroundFrame
@@ -266,7 +266,7 @@ namespace DarkHeartDungeon
         Vector2 end = new Vector2((-6 - i / 36) / lightRayDensity, (-1 + i % 6) / lightRayDensity);
         Vector2 delta = new Vector2(0.8f, 0f);
         
-        delta = Vector2.Transform(delta, Matrix.CreateRotationZ(0.09817477f));
+        delta = Vector2.Transform(delta, Matrix.CreateRotationZ(MathHelper.Pi / 32));
         delta = Vector2.Transform(delta, Matrix.CreateRotationZ(lightRays[i]));
 
         // The loop stops once the ray leaves the grid; the negative limits let a ray start outside
