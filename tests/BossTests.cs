@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DarkHeartDungeon.Tests
 {
-    /// <summary>Boss fights that end give one key (job 10), and the heart boss's chain.</summary>
+    /// <summary>Boss fights that end give one key, and the heart boss's chain.</summary>
     public class BossTests : GameTest
     {
         [Theory]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DarkHeartDungeon.Tests
 {
-    /// <summary>The exit, death and restart, story, credit and procedural floors (jobs 9, 11, 12, 13, 14).</summary>
+    /// <summary>The exit, death and restart, story, credit and procedural floors.</summary>
     public class FloorTests : GameTest
     {
         static GameScreen Game()

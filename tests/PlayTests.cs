@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DarkHeartDungeon.Tests
 {
-    /// <summary>Play on a floor: turns, items, light and the enemies by kind (jobs 6, 7 and 8).</summary>
+    /// <summary>Play on a floor: turns, items, light and the enemies by kind.</summary>
     public class PlayTests : GameTest
     {
         // Rooms: the player at (3,3) has a wall above, a closed door left, a chest right, the way down

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DarkHeartDungeon.Tests
 {
-    /// <summary>The title's way into a run (jobs 3 and 4), through its buttons.</summary>
+    /// <summary>The title's way into a run, through its buttons.</summary>
     public class TitleTests : GameTest
     {
         static readonly Point MainPlay = new Point(100, 580), StartNext = new Point(580, 580), SetupPlay = new Point(300, 690);
