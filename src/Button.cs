@@ -61,9 +61,9 @@ namespace DarkHeartDungeon
         }
 
         /// <summary>
-        /// Returns the top Y of the button, not its height.
+        /// The top Y of the button.
         /// </summary>
-        public int Height
+        public int Top
         {
             get { return rectangle.Y; }
         }

@@ -258,7 +258,7 @@ namespace DarkHeartDungeon
                 floors[currentFloor].Draw(spriteBatch,fadeIn);
 
             // The dark strip behind the buttons is wider when the pause menu is open.
-            spriteBatch.Draw(shadow, new Rectangle(0, buttons[menu][0].Height - 20, 274 + (menu > 0 ? 360 : 0), buttons[menu][0].Height), new Color(0, 0, 0, 170));
+            spriteBatch.Draw(shadow, new Rectangle(0, buttons[menu][0].Top - 20, 274 + (menu > 0 ? 360 : 0), buttons[menu][0].Top), new Color(0, 0, 0, 170));
             // Buttons and the directional pad are hidden on story floors.
             if (!(floors[currentFloor] is StoryFloor))
             {

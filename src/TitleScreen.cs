@@ -611,9 +611,9 @@ namespace DarkHeartDungeon
       // While the slide is in its first half the outgoing menu's shadow is drawn, after that the
       // incoming one's; the Max picks whichever panel offset is nearer on-screen.
       if (menu >= 0 && (menuTransition == 0 || menuTransition > transitionValue / 2))
-        spriteBatch.Draw(shadow, new Rectangle(Math.Max((int)(-480 * (1 - Math.Cos(Math.PI / 2 * (transitionValue - menuTransition) / (transitionValue / 2)))), (int)(-480 * (1 - Math.Cos(Math.PI / 2 * menuTransition / (transitionValue / 2))))), buttons[menu][0].Height - 20, 274 + (menu > 0 ? 360 : 0), 700), new Color(0, 0, 0, 180));
+        spriteBatch.Draw(shadow, new Rectangle(Math.Max((int)(-480 * (1 - Math.Cos(Math.PI / 2 * (transitionValue - menuTransition) / (transitionValue / 2)))), (int)(-480 * (1 - Math.Cos(Math.PI / 2 * menuTransition / (transitionValue / 2))))), buttons[menu][0].Top - 20, 274 + (menu > 0 ? 360 : 0), 700), new Color(0, 0, 0, 180));
       else if (menu >= 0 && NextMenu < buttons.Count) 
-        spriteBatch.Draw(shadow, new Rectangle(Math.Max((int)(-480 * (1 - Math.Cos(Math.PI / 2 * (transitionValue - menuTransition) / (transitionValue / 2)))), (int)(-480 * (1 - Math.Cos(Math.PI / 2 * menuTransition / (transitionValue / 2))))), buttons[NextMenu][0].Height - 20, 274 + (NextMenu > 0 ? 360 : 0), 700), new Color(0, 0, 0, 180));
+        spriteBatch.Draw(shadow, new Rectangle(Math.Max((int)(-480 * (1 - Math.Cos(Math.PI / 2 * (transitionValue - menuTransition) / (transitionValue / 2)))), (int)(-480 * (1 - Math.Cos(Math.PI / 2 * menuTransition / (transitionValue / 2))))), buttons[NextMenu][0].Top - 20, 274 + (NextMenu > 0 ? 360 : 0), 700), new Color(0, 0, 0, 180));
 
       Color titleColor = new Color(0, 0, 0, 255);
       spriteBatch.Draw(titleImageText, new Rectangle(100, 140, 1200, 450), titleColor);
