@@ -749,7 +749,7 @@ namespace DarkHeartDungeon
 		/// <summary>
 		/// Uniform 2x scale from the 480 by 360 layout to the screen.
 		/// </summary>
-		private Matrix scaleMatrix = new Matrix(2f, 0f, 0f, 0f, 0f, 2f, 0f, 0f, 0f, 0f, 2f, 0f, 0f, 0f, 0f, 1f);
+		private Matrix scaleMatrix = Matrix.CreateScale(2f);
 		/// <summary>
 		/// Expects spriteBatch to be in a Begin block on entry and leaves it in one for the caller
 		/// to End. Passes: the light grid goes to shadowmap, is blurred into intermediary, then

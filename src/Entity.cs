@@ -290,7 +290,7 @@ namespace DarkHeartDungeon
         /// <summary>
         /// Uniform scale of 2, matching the doubled screen coordinates used for mouse hit-testing.
         /// </summary>
-        protected static Matrix scaleMatrix = new Matrix(2, 0, 0, 0, 0, 2, 0, 0, 0, 0, 2, 0, 0, 0, 0, 1);
+        protected static Matrix scaleMatrix = Matrix.CreateScale(2f);
 
         //Graphics Device reference
         protected static GraphicsDevice graphicsDevice;
